@@ -1,0 +1,8 @@
+namespace BeachChaos.Gameplay.DayNightCycle
+{
+    public enum DayPhase
+    {
+        Day,
+        Night
+    }
+}

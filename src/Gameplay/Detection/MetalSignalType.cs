@@ -1,0 +1,9 @@
+namespace BeachChaos.Gameplay.Detection
+{
+    public enum MetalSignalType
+    {
+        Junk,
+        LowValue,
+        HighValue
+    }
+}

@@ -1,0 +1,9 @@
+namespace BeachChaos.Gameplay.Digging
+{
+    public enum ProbeSoundType
+    {
+        SoftSand,
+        SolidHit,
+        Metallic
+    }
+}

@@ -1,0 +1,9 @@
+namespace BeachChaos.Gameplay.Interaction
+{
+    public interface IInteractable
+    {
+        string PromptText { get; }
+        bool IsPromptAvailable { get; }
+        void Interact();
+    }
+}

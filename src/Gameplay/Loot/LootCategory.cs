@@ -1,0 +1,10 @@
+namespace BeachChaos.Gameplay.Loot
+{
+    public enum LootCategory
+    {
+        Junk,
+        Recyclable,
+        Valuable,
+        Hazard
+    }
+}

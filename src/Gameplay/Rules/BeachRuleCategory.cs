@@ -1,0 +1,10 @@
+namespace BeachChaos.Gameplay.Rules
+{
+    public enum BeachRuleCategory
+    {
+        Swimming,
+        Alcohol,
+        Music,
+        TicketPrice
+    }
+}

@@ -1,0 +1,8 @@
+namespace BeachChaos.Gameplay.Shop
+{
+    public enum DetectorFeatureType
+    {
+        SilentMode,
+        ValuableFilter
+    }
+}

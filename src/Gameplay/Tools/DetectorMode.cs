@@ -1,0 +1,8 @@
+namespace BeachChaos.Gameplay.Tools
+{
+    public enum DetectorMode
+    {
+        Silent,
+        Loud
+    }
+}

@@ -1,0 +1,9 @@
+namespace BeachChaos.Gameplay.Tools
+{
+    public enum ToolType
+    {
+        Hands,
+        MetalDetector,
+        Shovel
+    }
+}

@@ -1,0 +1,10 @@
+namespace BeachChaos.Services.LevelState
+{
+    public enum LevelPhase
+    {
+        Prep,
+        BeachOpen,
+        BeachClosing,
+        Inspection
+    }
+}
