@@ -146,9 +146,9 @@ namespace BeachChaos.Gameplay.Inventory
         /// Returns each non-empty slot's item and count and empties those slots; empty slots give
         /// no entry.
         /// </summary>
-        public List<(LootItemData item, int count)> ClearAndGetAll()
+        public List<(LootItemData, int)> ClearAndGetAll()
         {
-            var results = new List<(LootItemData item, int count)>();
+            var results = new List<(LootItemData, int)>();
             int limit = Math.Min(_slots.Count, _maxSlots.Value);
             for (int i = 0; i < limit; i++)
             {

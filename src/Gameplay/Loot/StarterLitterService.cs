@@ -3,7 +3,6 @@ using BeachChaos.Gameplay.DayNightCycle;
 using BeachChaos.Gameplay.Loot;
 using BeachChaos.Gameplay.Player;
 using BeachChaos.Gameplay.Player.Controllers;
-using BeachChaos.Gameplay.Player.Views;
 using R3;
 using UnityEngine;
 using UnityEngine.AI;

@@ -66,7 +66,7 @@ namespace BeachChaos.Gameplay.Tools
                 // Tier N uses radii[N-1], clamped to the last entry; with tier 4 and three radii,
                 // radii[2] is used. With no config or an empty array the radius is 2.
                 var baseRadius = radii != null && radii.Length > 0 ? radii[Mathf.Min(_currentTier - 1, radii.Length - 1)] : 2f;
-                if (_currentMode == DetectorMode.Quiet && _detectorConfig != null)
+                if (_currentMode == DetectorMode.Silent && _detectorConfig != null)
                 {
                     // Quiet mode scales the tier radius by SilentRadius/LoudRadius, e.g. 4 * (3/6)
                     // = 2. A LoudRadius of zero would divide by zero here.
@@ -134,7 +134,7 @@ namespace BeachChaos.Gameplay.Tools
             // Mode switching does nothing until silent mode is bought in the shop.
             if (!_silentUnlocked) return;
 
-            _currentMode = _currentMode == DetectorMode.Quiet ? DetectorMode.Loud : DetectorMode.Quiet;
+            _currentMode = _currentMode == DetectorMode.Silent ? DetectorMode.Loud : DetectorMode.Silent;
             _modeReactive.Value = _currentMode;
         }
 
@@ -235,7 +235,7 @@ namespace BeachChaos.Gameplay.Tools
                 // Interval grows with distance: with 0.08 and 0.8, halfway gives 0.44 s. Quiet
                 // mode stretches that by 1.5, to 0.66 s.
                 float interval = Mathf.Lerp(minInterval, maxInterval, normalizedDist);
-                if (_currentMode == DetectorMode.Quiet)
+                if (_currentMode == DetectorMode.Silent)
                 {
                     interval *= 1.5f;
                 }
@@ -277,7 +277,7 @@ namespace BeachChaos.Gameplay.Tools
             if (soundToPlay != null && _audioService != null)
             {
                 // The second argument passed is 0.35 in quiet mode and 1.0 otherwise.
-                float pitchVar = _currentMode == DetectorMode.Quiet ? 0.35f : 1.0f;
+                float pitchVar = _currentMode == DetectorMode.Silent ? 0.35f : 1.0f;
                 _audioService.PlaySfx(soundToPlay, pitchVar);
             }
             else

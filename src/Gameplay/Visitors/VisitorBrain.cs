@@ -294,7 +294,7 @@ namespace BeachChaos.Gameplay.Visitors
         {
             if (_visualController == null) return;
 
-            var archetype = _config != null ? _config.Archetype : VisitorArchetype.Generic;
+            var archetype = _config != null ? _config.Archetype : VisitorArchetype.Standard;
             switch (archetype)
             {
                 case VisitorArchetype.PartyAnimal:
@@ -389,7 +389,7 @@ namespace BeachChaos.Gameplay.Visitors
             {
                 _spawnTimer = 0f;
                 _nextSpawnInterval = Random.Range(10f, 16f);
-                _litterSpawner?.PerformRelaxingSpawn(_config != null ? _config.Archetype : VisitorArchetype.Generic, transform, _collider, _config, _dialogues, _bubbleWidget);
+                _litterSpawner?.PerformRelaxingSpawn(_config != null ? _config.Archetype : VisitorArchetype.Standard, transform, _collider, _config, _dialogues, _bubbleWidget);
             }
 
             _behaviorTimer += deltaTime;

@@ -96,7 +96,7 @@ namespace BeachChaos.Gameplay.Visitors
                     _nearbyTrashBuffer[i].TryGetComponent<LootItemView>(out var lootView))
                 {
                     if (lootView.Data != null &&
-                        (lootView.Data.Category == LootCategory.PlasticTrash ||
+                        (lootView.Data.Category == LootCategory.Junk ||
                          lootView.Data.Category == LootCategory.Recyclable ||
                          lootView.Data.Category == LootCategory.Hazard))
                     {

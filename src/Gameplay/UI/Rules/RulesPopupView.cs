@@ -6,7 +6,6 @@ using BeachChaos.Gameplay.Rules;
 using BeachChaos.Services.Audio;
 using BeachChaos.Services.Input;
 using BeachChaos.Services.UI;
-using BeachChaos.Services.UI.Animations;
 using R3;
 using UnityEngine;
 using UnityEngine.UI;

@@ -10,7 +10,6 @@ using BeachChaos.Gameplay.UI.Widgets;
 using BeachChaos.Services.Audio;
 using BeachChaos.Services.Input;
 using BeachChaos.Services.UI;
-using BeachChaos.Services.UI.Animations;
 using DG.Tweening;
 using R3;
 using UnityEngine;
@@ -215,7 +214,7 @@ namespace BeachChaos.Gameplay.UI.Shop
                         _spawnedSlots[i].gameObject.SetActive(true);
                         // Assumes the inventory holds at least MaxSlots entries; fewer slots would
                         // throw here.
-                        _spawnedSlots[i].SetData(slots[i], isShopMode: true);
+                        _spawnedSlots[i].SetData(slots[i], showPrice: true);
                     }
                     else
                     {

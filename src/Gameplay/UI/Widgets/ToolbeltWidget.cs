@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BeachChaos.Gameplay.Events;
 using BeachChaos.Gameplay.Inventory;
 using BeachChaos.Gameplay.Loot;
 using BeachChaos.Gameplay.Player;

@@ -1,0 +1,23 @@
+// Stand-in for Unity's Vector4 (UnityEngine): four floats; src passes Colors to SetVector4 through it.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>A 4D vector of floats, as in Unity.</summary>
+    [Serializable]
+    public struct Vector4
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Vector4(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+    }
+}

@@ -1,0 +1,66 @@
+// Stand-in for Unity's Time (UnityEngine): game time advanced by Engine.Step, one 1/60 s frame at a time.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Scaled and unscaled frame time; inside FixedUpdate, time and deltaTime are the fixed-step values.
+    /// </summary>
+    public static class Time
+    {
+        private static double _time;
+        private static double _unscaledTime;
+        private static double _fixedTime;
+        private static double _accumulator;
+        private static float _deltaTime;
+        private static float _unscaledDeltaTime;
+        private static float _timeScale = 1f;
+
+        internal static bool InFixedStep { get; set; }
+
+        public static float time => InFixedStep ? (float)_fixedTime : (float)_time;
+        public static double timeAsDouble => InFixedStep ? _fixedTime : _time;
+        public static float deltaTime => InFixedStep ? fixedDeltaTime : _deltaTime;
+        public static float unscaledTime => (float)_unscaledTime;
+        public static float unscaledDeltaTime => _unscaledDeltaTime;
+        public static float fixedTime => (float)_fixedTime;
+        public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
+        public static float realtimeSinceStartup => (float)_unscaledTime;
+        public static int frameCount => Engine.FrameCount;
+
+        public static float timeScale
+        {
+            get => _timeScale;
+            set => _timeScale = Math.Max(0f, value);
+        }
+
+        internal static void BeginFrame(float dt)
+        {
+            _unscaledDeltaTime = dt;
+            _deltaTime = dt * _timeScale;
+            _unscaledTime += dt;
+            _time += _deltaTime;
+            _accumulator += _deltaTime;
+        }
+
+        internal static bool NextFixedStep()
+        {
+            if (_accumulator + 1e-6 < fixedDeltaTime)
+            {
+                return false;
+            }
+            _accumulator -= fixedDeltaTime;
+            _fixedTime += fixedDeltaTime;
+            return true;
+        }
+
+        internal static void Reset()
+        {
+            _time = _unscaledTime = _fixedTime = _accumulator = 0;
+            _deltaTime = _unscaledDeltaTime = 0f;
+            _timeScale = 1f;
+            fixedDeltaTime = Engine.FrameTime;
+            InFixedStep = false;
+        }
+    }
+}

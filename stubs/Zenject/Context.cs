@@ -1,0 +1,160 @@
+// Small replacement for Zenject's Context, ProjectContext and SceneContext, written from the callers
+// in src/ and the host: run the installers, inject, then drive the kernel from the Unity messages.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Zenject
+{
+    /// <summary>
+    /// A component owning one container: installs it (installers, injection, NonLazy) once, initializes
+    /// on Start, ticks in Update/FixedUpdate/LateUpdate and disposes when destroyed.
+    /// </summary>
+    public abstract class Context : MonoBehaviour
+    {
+        private List<MonoInstaller> _installers = new List<MonoInstaller>();
+        private DiContainer _container;
+        private bool _initialized;
+
+        public IEnumerable<MonoInstaller> Installers
+        {
+            get => _installers;
+            set => _installers = new List<MonoInstaller>(value ?? Enumerable.Empty<MonoInstaller>());
+        }
+
+        public DiContainer Container => Install();
+
+        protected virtual Context Parent => null;
+
+        protected abstract IEnumerable<MonoBehaviour> InjectTargets();
+
+        internal DiContainer Install()
+        {
+            if (_container != null)
+            {
+                return _container;
+            }
+
+            _container = new DiContainer(Parent?.Install());
+            foreach (var installer in _installers)
+            {
+                installer.Install(_container);
+            }
+
+            foreach (var behaviour in InjectTargets().ToList())
+            {
+                _container.Inject(behaviour);
+            }
+
+            _container.ResolveRoots();
+            return _container;
+        }
+
+        protected virtual void Awake()
+        {
+            Install();
+        }
+
+        protected void Start()
+        {
+            Initialize();
+        }
+
+        protected void Update()
+        {
+            _container?.Tick();
+        }
+
+        protected void FixedUpdate()
+        {
+            _container?.FixedTick();
+        }
+
+        protected void LateUpdate()
+        {
+            _container?.LateTick();
+        }
+
+        protected virtual void OnDestroy()
+        {
+            _container?.DisposeAll();
+        }
+
+        private void Initialize()
+        {
+            Parent?.Initialize();
+            if (!_initialized)
+            {
+                _initialized = true;
+                Install().InitializeAll();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The one context above every scene, under DontDestroyOnLoad. Installs lazily (on Start or when a
+    /// SceneContext first needs it), so the host may set Installers after AddComponent.
+    /// </summary>
+    [DefaultExecutionOrder(-9999)]
+    public class ProjectContext : Context
+    {
+        private static ProjectContext _instance;
+
+        static ProjectContext()
+        {
+            Engine.Resetting += () => _instance = null;
+        }
+
+        public static bool HasInstance => _instance != null;
+
+        /// <summary>The project context; made empty under DontDestroyOnLoad if the host made none.</summary>
+        public static ProjectContext Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    var gameObject = new GameObject("ProjectContext");
+                    DontDestroyOnLoad(gameObject);
+                    _instance = gameObject.AddComponent<ProjectContext>();
+                }
+
+                return _instance;
+            }
+        }
+
+        protected override void Awake()
+        {
+            _instance = this;
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (ReferenceEquals(_instance, this))
+            {
+                _instance = null;
+            }
+        }
+
+        protected override IEnumerable<MonoBehaviour> InjectTargets()
+        {
+            return GetComponentsInChildren<MonoBehaviour>(true);
+        }
+    }
+
+    /// <summary>
+    /// A scene's context: awakes before the scene's other behaviours, installs a child of the project
+    /// container and injects every MonoBehaviour of its scene, active or not.
+    /// </summary>
+    [DefaultExecutionOrder(-9999)]
+    public class SceneContext : Context
+    {
+        protected override Context Parent => ProjectContext.Instance;
+
+        protected override IEnumerable<MonoBehaviour> InjectTargets()
+        {
+            return Engine.AllComponents<MonoBehaviour>(true).Where(b => b.gameObject.scene == gameObject.scene);
+        }
+    }
+}

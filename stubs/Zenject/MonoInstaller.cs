@@ -1,0 +1,23 @@
+// Small replacement for Zenject's MonoInstaller, written from its callers in src/.
+using UnityEngine;
+
+namespace Zenject
+{
+    /// <summary>A scene or project component that adds bindings to its context's container.</summary>
+    public class MonoInstaller : MonoBehaviour
+    {
+        private DiContainer _container;
+
+        protected DiContainer Container => _container;
+
+        public virtual void InstallBindings()
+        {
+        }
+
+        internal void Install(DiContainer container)
+        {
+            _container = container;
+            InstallBindings();
+        }
+    }
+}
