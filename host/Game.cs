@@ -90,7 +90,7 @@ namespace BeachChaos.Host
                     case "hold": Hold(parts[1], Number(parts[2])); return string.Empty;
                     case "look": Look(Number(parts[1]), Number(parts[2])); return string.Empty;
                     case "scroll": Scroll(Number(parts[1])); return string.Empty;
-                    case "click": return Click(parts[1]) ? string.Empty : $"no active button {parts[1]}\n";
+                    case "click": return Click(parts[1], parts.Length > 2 ? (int)Number(parts[2]) : 1) ? string.Empty : $"no active button {parts[1]}\n";
                     case "slide": return Slide(parts[1], Number(parts[2])) ? string.Empty : $"no active slider {parts[1]}\n";
                     case "screen": return Screen();
                     case "quit": return string.Empty;
@@ -150,11 +150,12 @@ namespace BeachChaos.Host
         }
 
         /// <summary>
-        /// Clicks as a pointer would: enter, down, up, click, exit on the button's object.
+        /// Clicks as a pointer would: enter, down, up, click, exit on the button's (or toggle's)
+        /// object; of several with one name, the one-based index picks as `screen` lists them.
         /// </summary>
-        public bool Click(string name)
+        public bool Click(string name, int index = 1)
         {
-            var button = Active<Button>().FirstOrDefault(b => b.name == name);
+            var button = Active<Selectable>().Where(b => b.name == name).Skip(index - 1).FirstOrDefault();
             if (button == null)
                 return false;
 
@@ -214,8 +215,13 @@ namespace BeachChaos.Host
             text.AppendLine("popups: " + string.Join(", ", Active<UIPopupView>().Where(IsVisible).Select(p => p.name)));
             foreach (var label in Active<TextMeshProUGUI>().Where(t => !string.IsNullOrEmpty(t.text) && IsVisible(t)))
                 text.AppendLine($"text {label.name}: {Regex.Replace(label.text, "<[^>]+>", string.Empty).Replace("\n", " / ")}");
-            foreach (var button in Active<Button>().Where(IsVisible))
-                text.AppendLine($"button {button.name}{(button.IsInteractable() ? string.Empty : " (disabled)")}");
+            var buttons = Active<Button>();
+            foreach (var button in buttons.Where(IsVisible))
+            {
+                var twins = buttons.Where(b => b.name == button.name).ToList();
+                var index = twins.Count > 1 ? $" {twins.IndexOf(button) + 1}" : string.Empty;
+                text.AppendLine($"button {button.name}{index}{(button.IsInteractable() ? string.Empty : " (disabled)")}");
+            }
             foreach (var slider in Active<Slider>().Where(IsVisible))
                 text.AppendLine($"slider {slider.name} = {slider.value:0.##}");
             foreach (var toggle in Active<Toggle>().Where(IsVisible))

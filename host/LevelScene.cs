@@ -173,6 +173,8 @@ namespace BeachChaos.Host
             body.center = new Vector3(0f, 0.9f, 0f);
             body.height = 1.8f;
             body.radius = 0.4f;
+            // The agent walks the visitor, so its body is a trigger: hazards on the sand reach it.
+            body.isTrigger = true;
             SceneKit.Add<NavMeshAgent>(visitor);
             visitor.AddComponent<MeshRenderer>();
             SceneKit.Add<VisitorVisualController>(visitor);

@@ -20,10 +20,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-
-        public float distance { get; set; }
-
-        public bool hit { get; set; }
     }
 
     /// <summary>The nav mesh: the whole plane y = 0.</summary>
@@ -34,14 +30,8 @@ namespace UnityEngine.AI
         /// <summary>The ground point under or over sourcePosition, if it lies within maxDistance.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            float distance = Math.Abs(sourcePosition.y);
-            bool found = distance <= maxDistance;
-            hit = new NavMeshHit
-            {
-                position = found ? new Vector3(sourcePosition.x, 0f, sourcePosition.z) : Vector3.zero,
-                distance = found ? distance : float.PositiveInfinity,
-                hit = found,
-            };
+            bool found = Math.Abs(sourcePosition.y) <= maxDistance;
+            hit = new NavMeshHit { position = found ? new Vector3(sourcePosition.x, 0f, sourcePosition.z) : Vector3.zero };
             return found;
         }
     }
