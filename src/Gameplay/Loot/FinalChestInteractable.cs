@@ -75,6 +75,7 @@ namespace BeachChaos.Gameplay.Loot
         {
             _renderers = GetComponentsInChildren<Renderer>(true);
             _collider = GetComponent<Collider>();
+            RefreshVisibility();
         }
 
         [Inject]
