@@ -79,10 +79,24 @@ namespace UnityEngine.InputSystem
 
         private static void Update()
         {
+            // As Unity's delta controls do, last frame's delta and scroll go back to zero before
+            // this frame's arrive, and the actions see that reset: a second notch is a new one.
+            if (_delta.x != 0f || _delta.y != 0f || _scroll != 0f)
+            {
+                _delta = new Vector2(0f, 0f);
+                _scroll = 0f;
+                Evaluate();
+            }
+
             _delta = _pendingDelta;
             _scroll = _pendingScroll;
             _pendingDelta = new Vector2(0f, 0f);
             _pendingScroll = 0f;
+            Evaluate();
+        }
+
+        private static void Evaluate()
+        {
             foreach (InputAction action in _enabled.ToArray())
             {
                 // A callback earlier in this frame may have disabled it.
