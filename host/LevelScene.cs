@@ -68,7 +68,7 @@ namespace BeachChaos.Host
             SceneKit.Add<FinalChestInteractable>(chest, "_reward", "Loot/Loot_Treasure");
 
             var sand = SceneKit.Go("BlowingSand", null, PlayerStart);
-            sand.AddComponent<VisualEffect>();
+            sand.AddComponent<VisualEffect>().visualEffectAsset = Resources.Load<VisualEffectAsset>("VFX/BlowingSand");
             SceneKit.Add<BlowingSandController>(sand, "_targetToFollow", player.transform);
             SceneKit.Add<MetalDetectorScannerView>(SceneKit.Go("DetectorScanner"));
 
