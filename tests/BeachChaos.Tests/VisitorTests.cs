@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using BeachChaos.Gameplay.Audit;
+using BeachChaos.Gameplay.Digging;
+using BeachChaos.Gameplay.Inventory;
+using BeachChaos.Gameplay.Loot;
+using BeachChaos.Gameplay.Player;
+using BeachChaos.Gameplay.Rules;
+using BeachChaos.Gameplay.Tools;
+using BeachChaos.Gameplay.Visitors;
+using BeachChaos.Services.LevelState;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace BeachChaos.Tests
+{
+    /// <summary>
+    /// Visitors at the gate and on the beach, played from the start of the game.
+    /// </summary>
+    public class VisitorTests : GameTest
+    {
+        private static CheckpointController Gate => Resolve<CheckpointController>();
+        private static IBeachAuditService Audit => Resolve<IBeachAuditService>();
+        private static IWalletService Wallet => Resolve<IWalletService>();
+        private static IPlayerFacade PlayerFacade => Resolve<IPlayerRegistry>().CurrentPlayer.CurrentValue;
+        private static Transform Player => PlayerFacade.View.transform;
+        private static LevelPhase Phase => Resolve<ILevelStateMachine>().CurrentPhase.CurrentValue;
+        private static VisitorBrain[] AllVisitors => Object.FindObjectsByType<VisitorBrain>(FindObjectsSortMode.None);
+        private static IReadOnlyList<VisitorBrain> OnBeach => Resolve<IVisitorRegistry>().ActiveVisitors;
+
+        private void Open()
+        {
+            StartLevel();
+            Run("click CloseButton", "wait 0.5");
+        }
+
+        /// <summary>
+        /// Waits up to the given seconds for done; with admit, the player (at the start, facing
+        /// the gate) lets in every visitor who waits there.
+        /// </summary>
+        private bool WaitUntil(Func<bool> done, float seconds, bool admit = false)
+        {
+            for (float t = 0f; t < seconds && !done(); t += 0.25f)
+            {
+                if (admit && Gate.HasWaitingVisitor)
+                    Run("press e");
+                Run("wait 0.25");
+            }
+            return done();
+        }
+
+        private void Admit(int count)
+        {
+            Assert.True(WaitUntil(() => OnBeach.Count >= count, 20f * count, admit: true));
+        }
+
+        private static float Flat(Vector3 a, Vector3 b)
+        {
+            return new Vector2(a.x - b.x, a.z - b.z).magnitude;
+        }
+
+        private void Face(Vector3 target)
+        {
+            var d = target - Player.position;
+            float delta = (float)(Math.Atan2(d.x, d.z) * 180.0 / Math.PI) - Player.eulerAngles.y;
+            delta = ((delta % 360f) + 540f) % 360f - 180f;
+            Run(string.Format(CultureInfo.InvariantCulture, "look {0} 0", delta / 1.5f), "wait 0.05");
+        }
+
+        /// <summary>
+        /// Walks round the east side of the gate, then up to standOff metres from the target.
+        /// </summary>
+        private void WalkTo(Func<Vector3> target, float standOff)
+        {
+            if (Player.position.z < -11f)
+            {
+                foreach (var waypoint in new[] { new Vector3(32f, 0f, -13f), new Vector3(32f, 0f, -10f) })
+                    WalkTo(() => waypoint, 0.2f);
+            }
+            for (int i = 0; i < 300 && Flat(target(), Player.position) > standOff; i++)
+            {
+                Face(target());
+                Run("hold w 0.1");
+            }
+            Face(target());
+        }
+
+        private static string Bubble(VisitorBrain visitor)
+        {
+            return visitor.GetComponentInChildren<TextMeshProUGUI>(true).text;
+        }
+
+        private static float Patience(VisitorBrain visitor)
+        {
+            var mood = (VisitorMoodController)typeof(VisitorBrain).GetField("_mood", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(visitor);
+            return mood.CurrentPatience;
+        }
+
+        private static VisitorDialoguesSO Lines => Resources.Load<VisitorDialoguesSO>("Visitors/VisitorDialogues");
+
+        [Fact]
+        public void Gate_AdmitsForTheTicket_RejectsWithTheRightButton_AndNoneArriveInPrepOrAtNight()
+        {
+            // The how-to-play popup of a first start holds the level in Prep until it is closed.
+            StartLevel();
+            Assert.Equal(LevelPhase.Prep, Phase);
+            Run("click CloseButton");
+            for (int i = 0; i < 40 && Phase == LevelPhase.Prep; i++)
+                Run("wait 0.25");
+            Assert.Equal(LevelPhase.BeachOpen, Phase);
+            Assert.Empty(AllVisitors);
+
+            Assert.True(WaitUntil(() => Gate.HasWaitingVisitor, 20f));
+            int price = Gate.GetWaitingVisitorTicketPrice();
+            Assert.Contains($"PromptText: [E] Впустить (+{price}$) | [ПКМ] Отказать", Game.Screen());
+            int coins = Wallet.Coins.CurrentValue;
+
+            Run("press e", "wait 0.5");
+            Assert.Equal(coins + price, Wallet.Coins.CurrentValue);
+            Assert.Equal(1, Audit.GenerateReport().TicketsSold);
+            Assert.Equal(price, Audit.GenerateReport().TicketRevenue);
+            var admitted = OnBeach.Single();
+            Assert.Equal(Resolve<IBeachRegulationService>().GetBaseTicketPrice() + admitted.Config.TicketPriceBonus, price);
+            Assert.True(WaitUntil(() => admitted.CurrentState == VisitorState.Relaxing, 30f));
+            var relaxSpots = Object.FindObjectsByType<CheckpointView>(FindObjectsSortMode.None)[0].BeachRelaxSpots;
+            Assert.Contains(relaxSpots, spot => Flat(spot.position, admitted.transform.position) < 1f);
+            var towel = Object.FindObjectsByType<BeachTowelView>(FindObjectsSortMode.None).Single();
+            Assert.True(Flat(towel.transform.position, admitted.transform.position) < 0.5f);
+            Assert.Contains(Object.FindObjectsByType<LootItemView>(FindObjectsSortMode.None), item => Flat(item.transform.position, towel.transform.position) < 0.3f);
+
+            Assert.True(WaitUntil(() => Gate.HasWaitingVisitor, 20f));
+            var turnedAway = AllVisitors.Single(v => v != admitted);
+            var waitingAt = turnedAway.transform.position;
+            Run("press mouse1", "wait 3");
+            Assert.False(Gate.HasWaitingVisitor);
+            Assert.True(Flat(turnedAway.transform.position, waitingAt) > 3f);
+            Assert.True(WaitUntil(() => turnedAway == null, 20f));
+            Assert.Equal(coins + price, Wallet.Coins.CurrentValue);
+            Assert.Equal(1, Audit.GenerateReport().TicketsSold);
+
+            // The sleep switch behind the player closes the beach: everyone leaves, no one comes.
+            Run("look 120 0", "wait 0.1", "press e");
+            Assert.True(WaitUntil(() => Phase == LevelPhase.Inspection, 10f));
+            Assert.True(WaitUntil(() => AllVisitors.Length == 0, 30f));
+            Run("wait 30");
+            Assert.Empty(AllVisitors);
+            Assert.Empty(Object.FindObjectsByType<BeachTowelView>(FindObjectsSortMode.None));
+            Assert.Empty(Errors);
+        }
+    }
+}
