@@ -152,5 +152,58 @@ namespace BeachChaos.Tests
             Assert.Empty(Object.FindObjectsByType<BeachTowelView>(FindObjectsSortMode.None));
             Assert.Empty(Errors);
         }
+        [Fact]
+        public void Beach_VisitorsSpeakLitterSwimAndBreakTheForbiddenRules()
+        {
+            Open();
+            // Only party-goers come today (they drink, play music, swim and litter), and the rules
+            // stand forbids swimming too (alcohol and loud music are forbidden already).
+            Resolve<CheckpointConfigSO>().Archetypes = new[] { Resources.Load<VisitorConfigSO>("Visitors/VisitorConfig_PartyAnimal") };
+            Resolve<IBeachRegulationService>().SetRuleOption(BeachRuleCategory.Swimming, 1);
+            var said = new HashSet<string>();
+            var broken = new HashSet<string>();
+            var litter = new List<Component>();
+            var seen = new HashSet<Component>();
+            bool swam = false;
+
+            bool Done()
+            {
+                foreach (var visitor in OnBeach)
+                {
+                    if (visitor.GetComponentInChildren<CanvasGroup>().alpha > 0.5f)
+                        said.Add(Bubble(visitor));
+                    swam |= visitor.CurrentState == VisitorState.Swimming;
+                    if (visitor.IsPromptAvailable)
+                        broken.Add(visitor.PromptText.Split(' ')[3]);
+                }
+                var towels = Object.FindObjectsByType<BeachTowelView>(FindObjectsSortMode.None);
+                var things = Object.FindObjectsByType<LootItemView>(FindObjectsSortMode.None).Cast<Component>()
+                    .Concat(Object.FindObjectsByType<DigSpot>(FindObjectsSortMode.None)).ToList();
+                foreach (var thing in things.Where(t => !seen.Contains(t)))
+                {
+                    var at = thing.transform.position;
+                    if (OnBeach.Any(v => v.CurrentState == VisitorState.Relaxing && Flat(v.transform.position, at) < 2.5f) && towels.All(t => Flat(t.transform.position, at) > 0.3f))
+                        litter.Add(thing);
+                }
+                seen.Clear();
+                seen.UnionWith(things);
+                // A drinker's fine prompt names alcohol before music: once drinking is seen,
+                // the rules stand allows it so that loud music shows up.
+                if (broken.Contains("Алкоголь") && !Resolve<IBeachRegulationService>().IsAlcoholAllowed())
+                    Resolve<IBeachRegulationService>().SetRuleOption(BeachRuleCategory.Alcohol, 0);
+                return swam && broken.Count == 3 && litter.Any(t => t is LootItemView) && litter.Any(t => t.name.Contains("Mound")) && litter.Any(t => t.name.Contains("Hidden"));
+            }
+
+            WaitUntil(Done, 170f, admit: true);
+            Assert.Contains(Lines.ArrivedLines[0], said);
+            Assert.True(swam);
+            Assert.True(broken.SetEquals(new[] { "Алкоголь", "Музыку", "Купание" }));
+            Assert.Contains(litter, thing => thing is LootItemView);
+            Assert.Contains(litter, thing => thing.name.Contains("Mound"));
+            var buried = litter.OfType<DigSpot>().Where(spot => spot.name.Contains("Hidden")).ToList();
+            Assert.NotEmpty(buried);
+            Assert.All(buried, spot => Assert.True(spot.DepthTier <= Resolve<MetalDetectorTool>().CurrentTier));
+            Assert.Empty(Errors);
+        }
     }
 }
