@@ -79,9 +79,14 @@ namespace BeachChaos.Tests
         {
             if (Player.position.z < -11f)
             {
-                foreach (var waypoint in new[] { new Vector3(32f, 0f, -13f), new Vector3(32f, 0f, -10f) })
-                    WalkTo(() => waypoint, 0.2f);
+                Walk(() => new Vector3(32f, 0f, -13f), 0.2f);
+                Walk(() => new Vector3(32f, 0f, -10f), 0.2f);
             }
+            Walk(target, standOff);
+        }
+
+        private void Walk(Func<Vector3> target, float standOff)
+        {
             for (int i = 0; i < 300 && Flat(target(), Player.position) > standOff; i++)
             {
                 Face(target());
@@ -203,6 +208,107 @@ namespace BeachChaos.Tests
             var buried = litter.OfType<DigSpot>().Where(spot => spot.name.Contains("Hidden")).ToList();
             Assert.NotEmpty(buried);
             Assert.All(buried, spot => Assert.True(spot.DepthTier <= Resolve<MetalDetectorTool>().CurrentTier));
+            Assert.Empty(Errors);
+        }
+        [Fact]
+        public void FineAndWhistle_FineSendsAway_WhistleStopsAndRescues_AnUnrescuedDrowningIsAPenalty()
+        {
+            Open();
+            var partyGoer = Resources.Load<VisitorConfigSO>("Visitors/VisitorConfig_PartyAnimal");
+            Resolve<CheckpointConfigSO>().Archetypes = new[] { partyGoer };
+            Admit(3);
+            Func<VisitorBrain> violator = () => OnBeach.FirstOrDefault(v => v.IsPromptAvailable && v.CurrentState == VisitorState.Relaxing);
+
+            Assert.True(WaitUntil(() => violator() != null, 60f));
+            var fined = violator();
+            WalkTo(() => fined.transform.position, 1.5f);
+            Assert.Same(fined, PlayerFacade.Interaction.CurrentTarget.CurrentValue);
+            int coins = Wallet.Coins.CurrentValue;
+            Run("press e", "wait 0.1");
+            Assert.Equal(coins + partyGoer.FineAmount, Wallet.Coins.CurrentValue);
+            Assert.Equal(1, Audit.GenerateReport().FinesCount);
+            Assert.Equal(VisitorState.Leaving, fined.CurrentState);
+
+            Assert.True(WaitUntil(() => violator() != null, 60f));
+            var scolded = violator();
+            WalkTo(() => scolded.transform.position, 8f);
+            Run("press f", "wait 0.1");
+            Assert.False(scolded.IsPromptAvailable);
+            Assert.Equal(Lines.StoppedViolationLines[0], Bubble(scolded));
+
+            // Every swim now ends in drowning; the first drowning visitor is rescued.
+            partyGoer.DrowningRisk = 1f;
+            Assert.True(WaitUntil(() => OnBeach.Any(v => v.CurrentState == VisitorState.Drowning), 90f));
+            var rescued = OnBeach.First(v => v.CurrentState == VisitorState.Drowning);
+            WalkTo(() => rescued.transform.position, 10f);
+            Run("press f", "wait 0.1");
+            Assert.Equal(VisitorState.Leaving, rescued.CurrentState);
+            Assert.Equal(0, Audit.GenerateReport().DrowningsCount);
+
+            Assert.True(WaitUntil(() => OnBeach.Any(v => v.CurrentState == VisitorState.Drowning), 90f));
+            var drowned = OnBeach.First(v => v.CurrentState == VisitorState.Drowning);
+            Assert.True(WaitUntil(() => drowned == null || !drowned.gameObject.activeSelf, 25f));
+            Assert.Equal(1, Audit.GenerateReport().DrowningsCount);
+            Assert.Equal(Resources.Load<BeachAuditConfigSO>("Configs/BeachAuditConfig").DrowningPenalty, Audit.TodayPenalties.CurrentValue);
+            Assert.Empty(Errors);
+        }
+        /// <summary>
+        /// Lets one visitor in and waits until it lies on its towel; it does not go swimming.
+        /// </summary>
+        private VisitorBrain OneOnTheTowel()
+        {
+            Open();
+            Admit(1);
+            var visitor = OnBeach.Single();
+            visitor.Config.CanGoSwimming = false;
+            Assert.True(WaitUntil(() => visitor.CurrentState == VisitorState.Relaxing, 30f));
+            return visitor;
+        }
+
+        [Fact]
+        public void Patience_ALoudScanningDetectorDrainsIt_AtZeroTheVisitorLeavesAngry()
+        {
+            var visitor = OneOnTheTowel();
+            Resolve<PlayerToolController>().UnlockTool(ToolType.MetalDetector);
+            Run("press 2");
+            WalkTo(() => visitor.transform.position, 3f);
+
+            float patience = Patience(visitor);
+            Run("wait 2");
+            float idle = patience - Patience(visitor);
+            patience = Patience(visitor);
+            Run("hold mouse0 2");
+            Assert.True(patience - Patience(visitor) > 2f * idle);
+
+            for (int i = 0; i < 150 && visitor.CurrentState == VisitorState.Relaxing; i++)
+                Run("hold mouse0 1");
+            Assert.Equal(VisitorState.Leaving, visitor.CurrentState);
+            Assert.Equal(Lines.RageQuitLines[0], Bubble(visitor));
+            Assert.Equal(1, Audit.GenerateReport().RageQuitsCount);
+            Assert.Equal(Resources.Load<BeachAuditConfigSO>("Configs/BeachAuditConfig").RageQuitPenalty, Audit.TodayPenalties.CurrentValue);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void Towel_TakingTheBelongingAngersTheOwner_TheTowelGoesWithIt()
+        {
+            var visitor = OneOnTheTowel();
+            var towel = Object.FindObjectsByType<BeachTowelView>(FindObjectsSortMode.None).Single();
+            var belonging = Object.FindObjectsByType<LootItemView>(FindObjectsSortMode.None).Single(item => Flat(item.transform.position, towel.transform.position) < 0.3f);
+            WalkTo(() => towel.transform.position, 1.5f);
+            Run("look 0 -30", "wait 0.1");
+            Assert.Same(belonging, PlayerFacade.Interaction.CurrentTarget.CurrentValue);
+
+            float patience = Patience(visitor);
+            Run("press mouse0", "wait 0.5");
+            Assert.Contains(PlayerFacade.Inventory.Slots, slot => slot.Item.Value == belonging.Data);
+            Assert.Contains(Lines.TowelStolenLines, line => Bubble(visitor).Length > 0 && line.StartsWith(Bubble(visitor)));
+            Assert.True(patience - Patience(visitor) >= 35f);
+
+            // Leaving, as when fined or at nightfall, takes the towel away.
+            visitor.LeaveBeach();
+            Run("wait 0.1");
+            Assert.True(towel == null);
             Assert.Empty(Errors);
         }
     }
