@@ -24,16 +24,8 @@ namespace BeachChaos.Tests
 
         private string Popups() => Screen().Split('\n')[1].Substring("popups:".Length).Trim();
 
-        private static TextMeshProUGUI Text(string name) =>
+        private static TextMeshProUGUI Label(string name) =>
             Object.FindObjectsByType<TextMeshProUGUI>(FindObjectsSortMode.None).First(t => t.name == name);
-
-        /// <summary>
-        /// New game, the how-to-play popup closed; the first day's transition is still running.
-        /// </summary>
-        private void EnterLevel()
-        {
-            Run("click NewGameButton", "wait 2", "click CloseButton", "wait 0.5");
-        }
 
         [Fact]
         public void Day_HudCountsDownAndTheFirstDayOpensTheBeach()
@@ -46,15 +38,15 @@ namespace BeachChaos.Tests
 
             Assert.Equal(LevelPhase.BeachOpen, Phase);
             Assert.Contains("text PhaseText: День", Screen());
-            Assert.Equal("02:59", Text("TimerText").text);
-            Assert.Equal(Color.white, Text("TimerText").color);
+            Assert.Equal("02:59", Label("TimerText").text);
+            Assert.Equal(Color.white, Label("TimerText").color);
 
             Run("wait 160");
-            var first = Text("TimerText").color;
+            var first = Label("TimerText").color;
             Run("wait 0.25");
 
-            Assert.Equal("00:19", Text("TimerText").text);
-            Assert.NotEqual(first, Text("TimerText").color);
+            Assert.Equal("00:19", Label("TimerText").text);
+            Assert.NotEqual(first, Label("TimerText").color);
             Assert.Empty(Errors);
         }
 

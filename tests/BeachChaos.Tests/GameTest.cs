@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BeachChaos.Host;
 using UnityEngine;
 using Xunit;
@@ -49,6 +50,24 @@ namespace BeachChaos.Tests
         protected void StartLevel()
         {
             Run("click NewGameButton", "wait 3");
+        }
+
+        /// <summary>
+        /// New game, with the how-to-play popup of a first start closed and faded out.
+        /// </summary>
+        protected void EnterLevel()
+        {
+            StartLevel();
+            Run("click CloseButton", "wait 0.5");
+        }
+
+        /// <summary>
+        /// A visible text as `screen` shows it, or null.
+        /// </summary>
+        protected string Text(string name)
+        {
+            var line = Game.Screen().Split('\n').FirstOrDefault(l => l.StartsWith($"text {name}: "));
+            return line?.Substring(name.Length + 7);
         }
 
         protected static T Resolve<T>()

@@ -24,11 +24,6 @@ namespace BeachChaos.Tests
                 .FirstOrDefault(s => s.isPlaying && s.clip != null && s.clip.name == clipName);
         }
 
-        private static string Text(string name)
-        {
-            return Object.FindObjectsByType<TextMeshProUGUI>(FindObjectsSortMode.None).First(t => t.name == name).text;
-        }
-
         private static Transform ButtonTransform(string name)
         {
             return Object.FindObjectsByType<Button>(FindObjectsSortMode.None).First(b => b.name == name).transform;
@@ -105,8 +100,8 @@ namespace BeachChaos.Tests
         [Fact]
         public void Pause_StopsTimeResumesSetsVolumesShowsHelpAndLeavesToTheMenu()
         {
-            StartLevel();
-            Run("click CloseButton", "wait 0.5", "press esc", "wait 0.5");
+            EnterLevel();
+            Run("press esc", "wait 0.5");
             Assert.Equal(new[] { "PausePopup" }, OpenPopups());
             Assert.Equal(0f, Time.timeScale);
 

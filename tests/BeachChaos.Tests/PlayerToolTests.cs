@@ -34,15 +34,8 @@ namespace BeachChaos.Tests
         /// </summary>
         private IPlayerFacade Begin()
         {
-            StartLevel();
-            Run("click CloseButton", "wait 0.5");
+            EnterLevel();
             return Resolve<IPlayerRegistry>().CurrentPlayer.CurrentValue;
-        }
-
-        private string Text(string name)
-        {
-            var line = Game.Screen().Split('\n').FirstOrDefault(l => l.StartsWith($"text {name}: "));
-            return line?.Substring(name.Length + 7);
         }
 
         private string[] Playing()

@@ -23,18 +23,11 @@ namespace BeachChaos.Tests
         /// </summary>
         private IPlayerFacade OpenShop(int extraCoins)
         {
-            StartLevel();
-            Run("click CloseButton", "wait 0.5");
+            EnterLevel();
             Resolve<IWalletService>().AddCoins(extraCoins);
             Run("look -60 0", "wait 0.2", "press e", "wait 0.5");
             Assert.Contains("popups: ShopPopup", Game.Screen());
             return Resolve<IPlayerRegistry>().CurrentPlayer.CurrentValue;
-        }
-
-        private string Text(string name)
-        {
-            var line = Game.Screen().Split('\n').FirstOrDefault(l => l.StartsWith($"text {name}: "));
-            return line?.Substring(name.Length + 7);
         }
 
         private int Coins => Resolve<IWalletService>().Coins.CurrentValue;
@@ -42,8 +35,7 @@ namespace BeachChaos.Tests
         [Fact]
         public void SellAll_PaysTheBackpackAtSellPrices_AndAnEmptyBackpackPaysNothing()
         {
-            StartLevel();
-            Run("click CloseButton", "wait 0.5");
+            EnterLevel();
             var inventory = Resolve<IPlayerRegistry>().CurrentPlayer.CurrentValue.Inventory;
             var ring = Resources.Load<LootItemData>("Loot/Loot_Ring");
             var bottle = Resources.Load<LootItemData>("Loot/Loot_Bottle");
@@ -103,8 +95,7 @@ namespace BeachChaos.Tests
         [Fact]
         public void RulesPopup_SetsTicketPriceTheGateAsks_AndForbiddenSwimmingCanBeFined()
         {
-            StartLevel();
-            Run("click CloseButton", "wait 0.5");
+            EnterLevel();
             var regulation = Resolve<IBeachRegulationService>();
             Func<int> asked = () => int.Parse(Regex.Match(Text("PromptText") ?? string.Empty, @"\+(\d+)\$").Groups[1].Value);
             for (int i = 0; i < 30 && !(Text("PromptText") ?? string.Empty).Contains("Впустить"); i++)

@@ -33,12 +33,6 @@ namespace BeachChaos.Tests
         private static VisitorBrain[] AllVisitors => Object.FindObjectsByType<VisitorBrain>(FindObjectsSortMode.None);
         private static IReadOnlyList<VisitorBrain> OnBeach => Resolve<IVisitorRegistry>().ActiveVisitors;
 
-        private void Open()
-        {
-            StartLevel();
-            Run("click CloseButton", "wait 0.5");
-        }
-
         /// <summary>
         /// Waits up to the given seconds for done; with admit, the player (at the start, facing
         /// the gate) lets in every visitor who waits there.
@@ -160,7 +154,7 @@ namespace BeachChaos.Tests
         [Fact]
         public void Beach_VisitorsSpeakLitterSwimAndBreakTheForbiddenRules()
         {
-            Open();
+            EnterLevel();
             // Only party-goers come today (they drink, play music, swim and litter), and the rules
             // stand forbids swimming too (alcohol and loud music are forbidden already).
             Resolve<CheckpointConfigSO>().Archetypes = new[] { Resources.Load<VisitorConfigSO>("Visitors/VisitorConfig_PartyAnimal") };
@@ -213,7 +207,7 @@ namespace BeachChaos.Tests
         [Fact]
         public void FineAndWhistle_FineSendsAway_WhistleStopsAndRescues_AnUnrescuedDrowningIsAPenalty()
         {
-            Open();
+            EnterLevel();
             var partyGoer = Resources.Load<VisitorConfigSO>("Visitors/VisitorConfig_PartyAnimal");
             Resolve<CheckpointConfigSO>().Archetypes = new[] { partyGoer };
             Admit(3);
@@ -257,7 +251,7 @@ namespace BeachChaos.Tests
         /// </summary>
         private VisitorBrain OneOnTheTowel()
         {
-            Open();
+            EnterLevel();
             Admit(1);
             var visitor = OnBeach.Single();
             visitor.Config.CanGoSwimming = false;
