@@ -2,7 +2,6 @@ using System.Linq;
 using BeachChaos.Menu;
 using BeachChaos.Services.Audio;
 using BeachChaos.Services.UI;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
