@@ -120,7 +120,7 @@ namespace BeachChaos.Host
             NewText(howToPlay.transform, "InstructionsText",
                 "Собирай мусор и находки: копай лопатой, ищи металл детектором.\n" +
                 "Продавай находки в лавке и покупай улучшения.\n" +
-                "У стенда правил выбирай, что разрешено на пляже; рубильник начинает день.\n" +
+                "У стенда правил выбирай, что разрешено на пляже; рубильник закрывает день и начинает новый.\n" +
                 "Свисток [F] — для нарушителей и тонущих. Вечером ждёт отчёт о доходах и штрафах.");
             var howToPlayPopup = SceneKit.Add<HowToPlayPopupView>(howToPlay,
                 "_closeButton", NewButton(howToPlay.transform, "CloseButton", "Понятно"));
