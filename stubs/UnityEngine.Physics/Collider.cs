@@ -78,7 +78,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Capsule collider along local X (0), Y (1) or Z (2).</summary>
+    /// <summary>Capsule collider along its local Y axis.</summary>
     public sealed class CapsuleCollider : Collider
     {
         [field: SerializeField]
@@ -90,17 +90,11 @@ namespace UnityEngine
         [field: SerializeField]
         public float height { get; set; } = 2f;
 
-        [field: SerializeField]
-        public int direction { get; set; } = 1;
-
         internal override Shape Build(Vector3 position, Quaternion rotation, Vector3 scale)
         {
             Vector3 c = position + rotation * Vector3.Scale(center, scale);
-            Vector3 axis = direction == 0 ? Vector3.right : direction == 2 ? Vector3.forward : Vector3.up;
-            float along = direction == 0 ? scale.x : direction == 2 ? scale.z : scale.y;
-            float across = direction == 0 ? Math.Max(scale.y, scale.z) : direction == 2 ? Math.Max(scale.x, scale.y) : Math.Max(scale.x, scale.z);
-            float r = radius * across;
-            Vector3 half = rotation * axis * Math.Max(height * along * 0.5f - r, 0f);
+            float r = radius * Math.Max(scale.x, scale.z);
+            Vector3 half = rotation * Vector3.up * Math.Max(height * scale.y * 0.5f - r, 0f);
             return Segment(c + half, c - half, r);
         }
     }

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         UseGlobal,
         Ignore,
-        Collide,
     }
 
     /// <summary>A ray with a normalized direction.</summary>
@@ -35,11 +34,7 @@ namespace UnityEngine
 
         public Vector3 normal { get; set; }
 
-        public float distance { get; set; }
-
         public Collider collider { get; internal set; }
-
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     /// <summary>
@@ -101,7 +96,7 @@ namespace UnityEngine
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Cast(origin, direction, radius, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 
-        /// <summary>Colliders the sphere overlaps at the start come back with distance 0 and point zero, as in Unity.</summary>
+        /// <summary>Colliders the sphere overlaps at the start come back with point zero, as in Unity.</summary>
         public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -119,7 +114,7 @@ namespace UnityEngine
                 }
                 else if (t <= maxDistance)
                 {
-                    results[count++] = new RaycastHit { point = ray.origin + ray.direction * t - n * radius, normal = n, distance = t, collider = c };
+                    results[count++] = new RaycastHit { point = ray.origin + ray.direction * t - n * radius, normal = n, collider = c };
                 }
             }
             return count;
@@ -163,7 +158,7 @@ namespace UnityEngine
                 if (t >= 0f && t <= best)
                 {
                     best = t;
-                    hit = new RaycastHit { point = origin + d * t - n * radius, normal = n, distance = t, collider = c };
+                    hit = new RaycastHit { point = origin + d * t - n * radius, normal = n, collider = c };
                 }
             }
             return hit.collider != null;

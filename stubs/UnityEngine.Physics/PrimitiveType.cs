@@ -1,16 +1,11 @@
 // Stand-in for Unity's GameObject.CreatePrimitive and PrimitiveType (UnityEngine): a named object
-// with a MeshFilter (placeholder mesh), a MeshRenderer and the matching collider.
+// with a MeshFilter (placeholder mesh), a MeshRenderer and a BoxCollider.
 namespace UnityEngine
 {
-    /// <summary>Unity's built-in primitive shapes.</summary>
+    /// <summary>Unity's built-in primitive shapes; the game makes only cubes.</summary>
     public enum PrimitiveType
     {
-        Sphere,
-        Capsule,
-        Cylinder,
-        Cube,
-        Plane,
-        Quad,
+        Cube = 3,
     }
 
     /// <summary>Adds CreatePrimitive to the core GameObject.</summary>
@@ -21,18 +16,7 @@ namespace UnityEngine
             var go = new GameObject(type.ToString());
             go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
             go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere)
-            {
-                go.AddComponent<SphereCollider>();
-            }
-            else if (type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder)
-            {
-                go.AddComponent<CapsuleCollider>();
-            }
-            else
-            {
-                go.AddComponent<BoxCollider>();
-            }
+            go.AddComponent<BoxCollider>();
             return go;
         }
     }

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         None,
         Interpolate,
-        Extrapolate,
     }
 
     /// <summary>
@@ -30,9 +29,6 @@ namespace UnityEngine
 
         [field: SerializeField]
         public float angularDamping { get; set; } = 0.05f;
-
-        [field: SerializeField]
-        public bool useGravity { get; set; } = true;
 
         [field: SerializeField]
         public bool isKinematic { get; set; }
@@ -63,10 +59,7 @@ namespace UnityEngine
         internal void Simulate(float dt, Collider[] all, Rigidbody[] owners, Shape[] shapes)
         {
             Vector3 v = linearVelocity;
-            if (useGravity)
-            {
-                v.y -= Gravity * dt;
-            }
+            v.y -= Gravity * dt;
             v *= 1f / (1f + linearDamping * dt);
             Vector3 move = v * dt;
             int steps = Math.Clamp((int)MathF.Ceiling(move.magnitude / MaxSubstepMove), 1, 20);
