@@ -9,11 +9,7 @@ namespace UnityEngine.AI
     /// <summary>Quality of local avoidance; kept only.</summary>
     public enum ObstacleAvoidanceType
     {
-        NoObstacleAvoidance,
-        LowQualityObstacleAvoidance,
-        MedQualityObstacleAvoidance,
-        GoodQualityObstacleAvoidance,
-        HighQualityObstacleAvoidance,
+        HighQualityObstacleAvoidance = 4,
     }
 
     /// <summary>Result of a nav mesh query.</summary>
@@ -81,12 +77,6 @@ namespace UnityEngine.AI
         public bool isOnNavMesh => isActiveAndEnabled;
 
         public Vector3 velocity { get; private set; }
-
-        public Vector3 destination
-        {
-            get => _destination;
-            set => SetDestination(value);
-        }
 
         public float remainingDistance => hasPath ? Flat(_destination - transform.position).magnitude : 0f;
 

@@ -1,21 +1,11 @@
-// Stand-in for Unity's AudioMixer and AudioMixerGroup (UnityEngine.Audio): a mixer keeps the
+// Stand-in for Unity's AudioMixer and AudioMixerGroup (UnityEngine.Audio): a mixer takes the
 // exposed parameter values it is given; nothing is mixed.
-using System.Collections.Generic;
-
 namespace UnityEngine.Audio
 {
-    /// <summary>Keeps exposed parameter values by name.</summary>
+    /// <summary>Takes exposed parameter values; every name counts as exposed.</summary>
     public class AudioMixer : Object
     {
-        private readonly Dictionary<string, float> _values = new Dictionary<string, float>();
-
-        public bool SetFloat(string name, float value)
-        {
-            _values[name] = value;
-            return true;
-        }
-
-        public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
+        public bool SetFloat(string name, float value) => true;
     }
 
     /// <summary>An output group of a mixer; only a reference target.</summary>

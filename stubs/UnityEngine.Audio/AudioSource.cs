@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         Logarithmic,
         Linear,
-        Custom,
     }
 
     /// <summary>
