@@ -7,8 +7,6 @@ namespace UnityEngine.Rendering
     {
         Off,
         On,
-        TwoSided,
-        ShadowsOnly,
     }
 
     /// <summary>A post-processing volume; only its blend weight is kept.</summary>

@@ -1,13 +1,9 @@
-// Stand-in for Unity's Animator (UnityEngine): parameters are kept by hash; no animation runs.
-using System.Collections.Generic;
-
+// Stand-in for Unity's Animator (UnityEngine): parameters are taken by hash; no animation runs.
 namespace UnityEngine
 {
-    /// <summary>Keeps the parameter values set on it, keyed by StringToHash ids.</summary>
+    /// <summary>Takes the parameter values set on it, keyed by StringToHash ids.</summary>
     public sealed class Animator : Behaviour
     {
-        private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
-
         /// <summary>Deterministic FNV-1a hash of the name.</summary>
         public static int StringToHash(string name)
         {
@@ -19,12 +15,12 @@ namespace UnityEngine
             return (int)hash;
         }
 
-        public void SetBool(int id, bool value) => _parameters[id] = value;
+        public void SetBool(int id, bool value)
+        {
+        }
 
-        public void SetInteger(int id, int value) => _parameters[id] = value;
-
-        public bool GetBool(int id) => _parameters.TryGetValue(id, out object v) && (bool)v;
-
-        public int GetInteger(int id) => _parameters.TryGetValue(id, out object v) ? (int)v : 0;
+        public void SetInteger(int id, int value)
+        {
+        }
     }
 }

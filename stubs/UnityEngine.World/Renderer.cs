@@ -1,33 +1,18 @@
 // Stand-in for Unity's Renderer, MeshRenderer, MeshFilter and MaterialPropertyBlock (UnityEngine):
-// materials, meshes and property values are kept; nothing is drawn.
-using System.Collections.Generic;
+// materials and meshes are kept; nothing is drawn.
 using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    /// <summary>Per-renderer shader property overrides, kept by property id.</summary>
+    /// <summary>Per-renderer shader property overrides; taken, not kept, since nothing is drawn.</summary>
     public sealed class MaterialPropertyBlock
     {
-        private readonly Dictionary<int, object> _values = new Dictionary<int, object>();
-
-        public void SetFloat(int nameID, float value) => _values[nameID] = value;
-
-        public void SetColor(int nameID, Color value) => _values[nameID] = value;
-
-        public float GetFloat(int nameID) => _values.TryGetValue(nameID, out object v) ? (float)v : 0f;
-
-        public Color GetColor(int nameID) => _values.TryGetValue(nameID, out object v) ? (Color)v : default;
-
-        internal void CopyFrom(MaterialPropertyBlock other)
+        public void SetFloat(int nameID, float value)
         {
-            _values.Clear();
-            if (other != null)
-            {
-                foreach (KeyValuePair<int, object> pair in other._values)
-                {
-                    _values[pair.Key] = pair.Value;
-                }
-            }
+        }
+
+        public void SetColor(int nameID, Color value)
+        {
         }
     }
 
@@ -37,7 +22,6 @@ namespace UnityEngine
     /// </summary>
     public class Renderer : Component
     {
-        private readonly MaterialPropertyBlock _block = new MaterialPropertyBlock();
         private bool _ownsMaterial;
 
         [field: SerializeField]
@@ -65,9 +49,13 @@ namespace UnityEngine
             }
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties) => _block.CopyFrom(properties);
+        public void SetPropertyBlock(MaterialPropertyBlock properties)
+        {
+        }
 
-        public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.CopyFrom(_block);
+        public void GetPropertyBlock(MaterialPropertyBlock dest)
+        {
+        }
     }
 
     /// <summary>Renders the mesh of the MeshFilter beside it.</summary>
