@@ -24,18 +24,10 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    /// <summary>Data passed with an event, tied to the event system that sent it.</summary>
-    public class BaseEventData
+    /// <summary>Data passed with a pointer event; it carries nothing the game reads.</summary>
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
-    }
-
-    /// <summary>Data passed with a pointer event.</summary>
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        public PointerEventData(EventSystem eventSystem)
         {
         }
     }

@@ -2,37 +2,32 @@
 
 namespace UnityEngine.EventSystems
 {
-    /// <summary>Marks a component that receives events.</summary>
-    public interface IEventSystemHandler
-    {
-    }
-
     /// <summary>The pointer entered the object.</summary>
-    public interface IPointerEnterHandler : IEventSystemHandler
+    public interface IPointerEnterHandler
     {
         void OnPointerEnter(PointerEventData eventData);
     }
 
     /// <summary>The pointer left the object.</summary>
-    public interface IPointerExitHandler : IEventSystemHandler
+    public interface IPointerExitHandler
     {
         void OnPointerExit(PointerEventData eventData);
     }
 
     /// <summary>A pointer button went down over the object.</summary>
-    public interface IPointerDownHandler : IEventSystemHandler
+    public interface IPointerDownHandler
     {
         void OnPointerDown(PointerEventData eventData);
     }
 
     /// <summary>A pointer button went up after going down over the object.</summary>
-    public interface IPointerUpHandler : IEventSystemHandler
+    public interface IPointerUpHandler
     {
         void OnPointerUp(PointerEventData eventData);
     }
 
     /// <summary>A pointer went down and up over the object.</summary>
-    public interface IPointerClickHandler : IEventSystemHandler
+    public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
     }

@@ -14,14 +14,8 @@ namespace UnityEngine.UI
             set => _color = value;
         }
 
-        public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
-
-        /// <summary>Adds the required RectTransform when it is missing.</summary>
-        internal override void OnEngineAwake()
-        {
-            base.OnEngineAwake();
-            _ = rectTransform;
-        }
+        /// <summary>AddComponent puts the required RectTransform in place first.</summary>
+        public RectTransform rectTransform => (RectTransform)transform;
     }
 
     /// <summary>Shows a sprite.</summary>

@@ -17,12 +17,6 @@ namespace UnityEngine.UI
             set => _interactable = value;
         }
 
-        /// <summary>True while the component is enabled and its GameObject active in the hierarchy.</summary>
-        public bool IsActive()
-        {
-            return this != null && enabled && gameObject.activeInHierarchy;
-        }
-
         public virtual bool IsInteractable()
         {
             if (!_interactable)
@@ -52,82 +46,34 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && IsInteractable())
+            if (isActiveAndEnabled && IsInteractable())
             {
                 _onClick.Invoke();
             }
         }
     }
 
-    /// <summary>A value kept inside [minValue, maxValue] that reports its changes.</summary>
+    /// <summary>A value kept inside its range that reports its changes.</summary>
     public class Slider : Selectable
     {
         [SerializeField] private float _minValue;
         [SerializeField] private float _maxValue = 1f;
-        [SerializeField] private bool _wholeNumbers;
         [SerializeField] private float _value;
         [SerializeField] private UnityEvent<float> _onValueChanged = new UnityEvent<float>();
 
         public UnityEvent<float> onValueChanged => _onValueChanged;
 
-        public float minValue
-        {
-            get => _minValue;
-            set
-            {
-                _minValue = value;
-                Set(_value, true);
-            }
-        }
-
-        public float maxValue
-        {
-            get => _maxValue;
-            set
-            {
-                _maxValue = value;
-                Set(_value, true);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get => _wholeNumbers;
-            set
-            {
-                _wholeNumbers = value;
-                Set(_value, true);
-            }
-        }
-
         public float value
         {
             get => _value;
-            set => Set(value, true);
-        }
-
-        public void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
-        private void Set(float input, bool notify)
-        {
-            float v = input < _minValue ? _minValue : input > _maxValue ? _maxValue : input;
-            if (_wholeNumbers)
+            set
             {
-                v = System.MathF.Round(v);
-            }
-
-            if (v == _value)
-            {
-                return;
-            }
-
-            _value = v;
-            if (notify)
-            {
-                _onValueChanged.Invoke(v);
+                float v = value < _minValue ? _minValue : value > _maxValue ? _maxValue : value;
+                if (v != _value)
+                {
+                    _value = v;
+                    _onValueChanged.Invoke(v);
+                }
             }
         }
     }
@@ -143,33 +89,21 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => _isOn;
-            set => Set(value, true);
-        }
-
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
+            set
+            {
+                if (_isOn != value)
+                {
+                    _isOn = value;
+                    _onValueChanged.Invoke(value);
+                }
+            }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && IsInteractable())
+            if (isActiveAndEnabled && IsInteractable())
             {
-                Set(!_isOn, true);
-            }
-        }
-
-        private void Set(bool value, bool notify)
-        {
-            if (_isOn == value)
-            {
-                return;
-            }
-
-            _isOn = value;
-            if (notify)
-            {
-                _onValueChanged.Invoke(value);
+                isOn = !_isOn;
             }
         }
     }
