@@ -5,31 +5,22 @@ using System.Collections.Generic;
 
 namespace UnityEngine.InputSystem
 {
+    /// <summary>Value actions perform again when their value changes; Button actions do not.</summary>
     public enum InputActionType
     {
         Value,
-        Button,
-        PassThrough
-    }
-
-    public enum InputActionPhase
-    {
-        Disabled,
-        Waiting,
-        Started,
-        Performed,
-        Canceled
+        Button
     }
 
     /// <summary>
-    /// An action reads the control of each binding (a 2D composite sums its pressed parts and is
-    /// normalized) and takes the strongest. It starts and performs when it leaves zero, cancels when
+    /// An action reads the control of its binding and of each 2D composite (which sums its pressed
+    /// parts and is normalized) and takes the strongest. It starts and performs when it leaves zero, cancels when
     /// it returns to zero or is disabled, and a non-Button action performs again when its value
     /// changes in between.
     /// </summary>
     public class InputAction : IDisposable
     {
-        private readonly List<string> _bindings = new List<string>();
+        private readonly string _binding;
         private readonly List<List<(string Part, string Path)>> _composites = new List<List<(string, string)>>();
         private readonly InputActionType _type;
         private bool _actuated;
@@ -39,10 +30,7 @@ namespace UnityEngine.InputSystem
         {
             this.name = name;
             _type = type;
-            if (!string.IsNullOrEmpty(binding))
-            {
-                _bindings.Add(binding);
-            }
+            _binding = binding;
         }
 
         public event Action<CallbackContext> started;
@@ -83,7 +71,7 @@ namespace UnityEngine.InputSystem
             started = performed = canceled = null;
         }
 
-        /// <summary>The current value as Vector2, float (x) or bool (non-zero).</summary>
+        /// <summary>The current value as Vector2 or float (x).</summary>
         public TValue ReadValue<TValue>() where TValue : struct
         {
             if (typeof(TValue) == typeof(Vector2))
@@ -91,17 +79,7 @@ namespace UnityEngine.InputSystem
                 return (TValue)(object)_value;
             }
 
-            if (typeof(TValue) == typeof(bool))
-            {
-                return (TValue)(object)(_value.x != 0f || _value.y != 0f);
-            }
-
             return (TValue)(object)_value.x;
-        }
-
-        internal void AddPath(string path)
-        {
-            _bindings.Add(path);
         }
 
         internal List<(string Part, string Path)> AddComposite()
@@ -119,8 +97,8 @@ namespace UnityEngine.InputSystem
             {
                 _actuated = true;
                 _value = v;
-                Fire(started, InputActionPhase.Started);
-                Fire(performed, InputActionPhase.Performed);
+                Fire(started);
+                Fire(performed);
             }
             else if (!actuated && _actuated)
             {
@@ -129,7 +107,7 @@ namespace UnityEngine.InputSystem
             else if (actuated && _type != InputActionType.Button && (v.x != _value.x || v.y != _value.y))
             {
                 _value = v;
-                Fire(performed, InputActionPhase.Performed);
+                Fire(performed);
             }
         }
 
@@ -143,11 +121,7 @@ namespace UnityEngine.InputSystem
 
         private Vector2 ReadControls()
         {
-            Vector2 best = new Vector2(0f, 0f);
-            foreach (string path in _bindings)
-            {
-                best = Stronger(best, InputSystem.Read(path));
-            }
+            Vector2 best = string.IsNullOrEmpty(_binding) ? new Vector2(0f, 0f) : InputSystem.Read(_binding);
 
             foreach (List<(string Part, string Path)> parts in _composites)
             {
@@ -160,8 +134,8 @@ namespace UnityEngine.InputSystem
                     {
                         case "up": y += amount; break;
                         case "down": y -= amount; break;
-                        case "left": case "negative": x -= amount; break;
-                        case "right": case "positive": x += amount; break;
+                        case "left": x -= amount; break;
+                        case "right": x += amount; break;
                     }
                 }
 
@@ -181,11 +155,11 @@ namespace UnityEngine.InputSystem
         {
             _actuated = false;
             _value = new Vector2(0f, 0f);
-            Fire(canceled, InputActionPhase.Canceled);
+            Fire(canceled);
         }
 
         /// <summary>Calls each listener; an exception is logged and the rest still run, as in Unity.</summary>
-        private void Fire(Action<CallbackContext> handlers, InputActionPhase phase)
+        private void Fire(Action<CallbackContext> handlers)
         {
             if (handlers == null)
             {
@@ -196,7 +170,7 @@ namespace UnityEngine.InputSystem
             {
                 try
                 {
-                    handler(new CallbackContext(this, phase));
+                    handler(new CallbackContext(this));
                 }
                 catch (Exception e)
                 {
@@ -208,19 +182,16 @@ namespace UnityEngine.InputSystem
         /// <summary>What a started/performed/canceled callback receives.</summary>
         public readonly struct CallbackContext
         {
-            internal CallbackContext(InputAction action, InputActionPhase phase)
+            private readonly InputAction _action;
+
+            internal CallbackContext(InputAction action)
             {
-                this.action = action;
-                this.phase = phase;
+                _action = action;
             }
-
-            public InputAction action { get; }
-
-            public InputActionPhase phase { get; }
 
             public TValue ReadValue<TValue>() where TValue : struct
             {
-                return action.ReadValue<TValue>();
+                return _action.ReadValue<TValue>();
             }
         }
     }

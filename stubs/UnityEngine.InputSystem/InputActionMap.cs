@@ -17,9 +17,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
 
-        /// <summary>True while any of its actions is enabled.</summary>
-        public bool enabled => _actions.Exists(a => a.enabled);
-
         public void Enable()
         {
             _actions.ForEach(a => a.Enable());
@@ -57,12 +54,7 @@ namespace UnityEngine.InputSystem
             return action;
         }
 
-        public static void AddBinding(this InputAction action, string path)
-        {
-            action.AddPath(path);
-        }
-
-        /// <summary>A composite ("2DVector": Up/Down/Left/Right, or "1DAxis": Negative/Positive).</summary>
+        /// <summary>A "2DVector" composite with Up, Down, Left and Right parts.</summary>
         public static CompositeSyntax AddCompositeBinding(this InputAction action, string composite)
         {
             return new CompositeSyntax(action.AddComposite());

@@ -56,19 +56,18 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        /// <summary>A control's value: a button as (1, 0) or zero, a float in x, a Vector2.</summary>
+        /// <summary>A control's value: a button as (1, 0) or zero, the scroll in x, the delta.</summary>
         internal static Vector2 Read(string path)
         {
-            switch (Normalize(path))
+            string control = Normalize(path);
+            switch (control)
             {
                 case "<mouse>/delta":
                     return _delta;
-                case "<mouse>/scroll":
-                    return new Vector2(0f, _scroll);
                 case "<mouse>/scroll/y":
                     return new Vector2(_scroll, 0f);
                 default:
-                    return new Vector2(_pressed.Contains(Normalize(path)) ? 1f : 0f, 0f);
+                    return new Vector2(_pressed.Contains(control) ? 1f : 0f, 0f);
             }
         }
 
