@@ -26,17 +26,12 @@ namespace UnityEngine
 
         internal override void OnEngineDestroy() => Physics.Unregister(this);
 
-        /// <summary>World shape from the transform; scale is the product of the local scales.</summary>
+        /// <summary>World shape from the transform, sized by its lossy scale.</summary>
         internal Shape GetShape()
         {
             Transform t = transform;
-            Vector3 s = t.localScale;
-            for (Transform p = t.parent; p != null; p = p.parent)
-            {
-                s = Vector3.Scale(s, p.localScale);
-            }
-            s = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
-            return Build(t.position, t.rotation, s);
+            Vector3 s = t.lossyScale;
+            return Build(t.position, t.rotation, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
         }
 
         internal abstract Shape Build(Vector3 position, Quaternion rotation, Vector3 scale);
