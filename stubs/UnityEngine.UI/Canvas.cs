@@ -20,7 +20,7 @@ namespace UnityEngine
         public float alpha
         {
             get => _alpha;
-            set => _alpha = value < 0f ? 0f : value > 1f ? 1f : value;
+            set => _alpha = Mathf.Clamp01(value);
         }
 
         public bool interactable

@@ -10,7 +10,7 @@ namespace UnityEngine.UI
         public float verticalNormalizedPosition
         {
             get => _verticalNormalizedPosition;
-            set => _verticalNormalizedPosition = value < 0f ? 0f : value > 1f ? 1f : value;
+            set => _verticalNormalizedPosition = Mathf.Clamp01(value);
         }
     }
 }

@@ -68,7 +68,7 @@ namespace UnityEngine.UI
             get => _value;
             set
             {
-                float v = value < _minValue ? _minValue : value > _maxValue ? _maxValue : value;
+                float v = Mathf.Clamp(value, _minValue, _maxValue);
                 if (v != _value)
                 {
                     _value = v;

@@ -4,8 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    /// <summary>A listener without arguments.</summary>
     public delegate void UnityAction();
 
+    /// <summary>A listener with one argument.</summary>
     public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>
