@@ -11,15 +11,15 @@ namespace Zenject
         public object Id { get; set; }
     }
 
-    /// <summary>Marks a constructor, method, field, property or parameter to be filled by the container.</summary>
+    /// <summary>Marks a constructor, method, field or parameter to be filled by the container.</summary>
     [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Field
-        | AttributeTargets.Property | AttributeTargets.Parameter)]
+        | AttributeTargets.Parameter)]
     public class InjectAttribute : InjectAttributeBase
     {
     }
 
     /// <summary>Like [Inject], but an unbound type leaves the default value instead of failing.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Parameter)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Parameter)]
     public class InjectOptionalAttribute : InjectAttributeBase
     {
         public InjectOptionalAttribute()

@@ -14,7 +14,7 @@ namespace Zenject
 
         internal Type[] Contracts { get; }
 
-        internal Type Concrete { get; private set; }
+        internal Type Concrete { get; }
 
         internal object Instance { get; private set; }
 
@@ -28,13 +28,7 @@ namespace Zenject
 
         internal object[] Arguments { get; private set; }
 
-        public Binding To<TConcrete>()
-        {
-            Concrete = typeof(TConcrete);
-            return this;
-        }
-
-        public Binding FromInstance(object instance)
+        internal Binding FromInstance(object instance)
         {
             Instance = instance;
             HasInstance = true;

@@ -8,19 +8,14 @@ namespace Zenject
 {
     /// <summary>
     /// A component owning one container: installs it (installers, injection, NonLazy) once, initializes
-    /// on Start, ticks in Update/FixedUpdate/LateUpdate and disposes when destroyed.
+    /// on Start, ticks in Update/FixedUpdate and disposes when destroyed.
     /// </summary>
     public abstract class Context : MonoBehaviour
     {
-        private List<MonoInstaller> _installers = new List<MonoInstaller>();
         private DiContainer _container;
         private bool _initialized;
 
-        public IEnumerable<MonoInstaller> Installers
-        {
-            get => _installers;
-            set => _installers = new List<MonoInstaller>(value ?? Enumerable.Empty<MonoInstaller>());
-        }
+        public IEnumerable<MonoInstaller> Installers { get; set; } = Enumerable.Empty<MonoInstaller>();
 
         public DiContainer Container => Install();
 
@@ -36,7 +31,7 @@ namespace Zenject
             }
 
             _container = new DiContainer(Parent?.Install());
-            foreach (var installer in _installers)
+            foreach (var installer in Installers)
             {
                 installer.Install(_container);
             }
@@ -70,11 +65,6 @@ namespace Zenject
             _container?.FixedTick();
         }
 
-        protected void LateUpdate()
-        {
-            _container?.LateTick();
-        }
-
         protected virtual void OnDestroy()
         {
             _container?.DisposeAll();
@@ -92,8 +82,8 @@ namespace Zenject
     }
 
     /// <summary>
-    /// The one context above every scene, under DontDestroyOnLoad. Installs lazily (on Start or when a
-    /// SceneContext first needs it), so the host may set Installers after AddComponent.
+    /// The one context above every scene, made by the host under DontDestroyOnLoad. Installs lazily (on
+    /// Start or when a SceneContext first needs it), so the host may set Installers after AddComponent.
     /// </summary>
     [DefaultExecutionOrder(-9999)]
     public class ProjectContext : Context
@@ -105,23 +95,7 @@ namespace Zenject
             Engine.Resetting += () => _instance = null;
         }
 
-        public static bool HasInstance => _instance != null;
-
-        /// <summary>The project context; made empty under DontDestroyOnLoad if the host made none.</summary>
-        public static ProjectContext Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    var gameObject = new GameObject("ProjectContext");
-                    DontDestroyOnLoad(gameObject);
-                    _instance = gameObject.AddComponent<ProjectContext>();
-                }
-
-                return _instance;
-            }
-        }
+        internal static ProjectContext Instance => _instance;
 
         protected override void Awake()
         {

@@ -22,7 +22,7 @@ namespace Zenject
         private static readonly ConditionalWeakTable<object, object> _injected = new ConditionalWeakTable<object, object>();
         private static readonly Type[] _kernelTypes =
         {
-            typeof(IInitializable), typeof(ITickable), typeof(IFixedTickable), typeof(ILateTickable), typeof(IDisposable)
+            typeof(IInitializable), typeof(ITickable), typeof(IFixedTickable), typeof(IDisposable)
         };
         private readonly DiContainer _parent;
         private readonly List<Binding> _bindings = new List<Binding>();
@@ -38,11 +38,6 @@ namespace Zenject
             BindInstance(this);
         }
 
-        public Binding Bind<TContract>()
-        {
-            return Add(typeof(TContract), typeof(TContract));
-        }
-
         public Binding BindInterfacesTo<T>()
         {
             return Add(typeof(T), typeof(T).GetInterfaces());
@@ -55,7 +50,7 @@ namespace Zenject
 
         public Binding BindInstance<T>(T instance)
         {
-            return Bind<T>().FromInstance(instance);
+            return Add(typeof(T), typeof(T)).FromInstance(instance);
         }
 
         public T Resolve<T>()
@@ -63,15 +58,15 @@ namespace Zenject
             return (T)Resolve(typeof(T), null, false, null, "Resolve<" + typeof(T).Name + ">");
         }
 
-        /// <summary>Builds a new T: constructor injection (extra args matched by type first), then members.</summary>
-        public T Instantiate<T>(params object[] extraArgs)
+        /// <summary>Builds a new T: constructor injection, then members.</summary>
+        public T Instantiate<T>()
         {
-            return (T)Create(typeof(T), extraArgs, "Instantiate<" + typeof(T).Name + ">");
+            return (T)Create(typeof(T), null, "Instantiate<" + typeof(T).Name + ">");
         }
 
-        public void Inject(object injectable)
+        internal void Inject(object injectable)
         {
-            InjectMembers(injectable, null);
+            InjectMembers(injectable);
         }
 
         public void QueueForInject(object instance)
@@ -89,7 +84,7 @@ namespace Zenject
         /// <summary>Clones the prefab inactive, injects its whole hierarchy, then activates it as the prefab was.</summary>
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parent = null)
         {
-            var source = prefab as GameObject ?? ((Component)prefab).gameObject;
+            var source = ((Component)prefab).gameObject;
             var wasActive = source.activeSelf;
             GameObject clone;
             source.SetActive(false);
@@ -105,7 +100,7 @@ namespace Zenject
             T result = default;
             foreach (var component in clone.GetComponentsInChildren<Component>(true))
             {
-                InjectMembers(component, null);
+                InjectMembers(component);
                 if (result == null && component is T match)
                 {
                     result = match;
@@ -121,7 +116,7 @@ namespace Zenject
         {
             foreach (var queued in _injectQueue.ToArray())
             {
-                InjectMembers(queued, null);
+                InjectMembers(queued);
             }
 
             _injectQueue.Clear();
@@ -164,14 +159,6 @@ namespace Zenject
             }
         }
 
-        internal void LateTick()
-        {
-            foreach (var tickable in _roots.OfType<ILateTickable>().ToArray())
-            {
-                tickable.LateTick();
-            }
-        }
-
         /// <summary>Disposes the IDisposable singletons this container built, newest first.</summary>
         internal void DisposeAll()
         {
@@ -200,8 +187,7 @@ namespace Zenject
 
         private object Resolve(Type type, object id, bool optional, object fallback, string who)
         {
-            if (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(List<>)
-                || type.GetGenericTypeDefinition() == typeof(IEnumerable<>)))
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var element = type.GetGenericArguments()[0];
                 var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
@@ -298,7 +284,7 @@ namespace Zenject
                 _building.Remove(type);
             }
 
-            InjectMembers(instance, args);
+            InjectMembers(instance);
             return instance;
         }
 
@@ -319,17 +305,12 @@ namespace Zenject
                 return arg;
             }
 
-            if (fallback == null && type.IsValueType && Nullable.GetUnderlyingType(type) == null)
-            {
-                fallback = Activator.CreateInstance(type);
-            }
-
             var optional = hasDefault || attribute != null && attribute.Optional;
             return Resolve(type, attribute?.Id, optional, fallback, owner.Name);
         }
 
-        /// <summary>Fills [Inject] fields and properties, then calls [Inject] methods, base class first; once per object.</summary>
-        private void InjectMembers(object target, List<object> args)
+        /// <summary>Fills [Inject] fields, then calls [Inject] methods, base class first; once per object.</summary>
+        private void InjectMembers(object target)
         {
             if (target == null || _injected.TryGetValue(target, out _))
             {
@@ -337,7 +318,7 @@ namespace Zenject
             }
 
             _injected.Add(target, null);
-            args ??= new List<object>();
+            var args = new List<object>();
             var owner = target.GetType();
             var types = new List<Type>();
             for (var t = owner; t != null; t = t.BaseType)
@@ -353,15 +334,6 @@ namespace Zenject
                     if (attribute != null)
                     {
                         field.SetValue(target, ResolveValue(field.FieldType, attribute, false, null, args, owner));
-                    }
-                }
-
-                foreach (var property in t.GetProperties(Declared))
-                {
-                    var attribute = property.GetCustomAttribute<InjectAttributeBase>();
-                    if (attribute != null && property.CanWrite)
-                    {
-                        property.SetValue(target, ResolveValue(property.PropertyType, attribute, false, null, args, owner));
                     }
                 }
             }

@@ -21,12 +21,6 @@ namespace Zenject
         void FixedTick();
     }
 
-    /// <summary>A singleton ticked in every LateUpdate of its context.</summary>
-    public interface ILateTickable
-    {
-        void LateTick();
-    }
-
     /// <summary>Thrown when the container cannot build or resolve what was asked.</summary>
     public class ZenjectException : Exception
     {
