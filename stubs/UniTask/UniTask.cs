@@ -7,12 +7,11 @@ using UnityEngine;
 
 namespace Cysharp.Threading.Tasks
 {
-    /// <summary>Frame phase a Yield or Delay resumes in (fixed steps, after Update, after LateUpdate).</summary>
+    /// <summary>Frame phase a Yield resumes in (fixed steps, after Update).</summary>
     public enum PlayerLoopTiming
     {
         FixedUpdate,
-        Update,
-        PostLateUpdate
+        Update
     }
 
     /// <summary>An awaitable without result; the default value is already completed.</summary>
@@ -33,19 +32,12 @@ namespace Cysharp.Threading.Tasks
         /// <summary>Runs on without being awaited; errors other than cancellation are logged.</summary>
         public void Forget() => UniTaskPromise.Forget(_source);
 
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false,
-            PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-        {
-            return Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale, delayTiming, cancellationToken);
-        }
-
-        /// <summary>Completes once the frames after this call have added up the delay in (unscaled) game time.</summary>
-        public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false,
-            PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
+        /// <summary>Completes after Update once the frames after this call have added up the delay in (unscaled) game time.</summary>
+        public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false, CancellationToken cancellationToken = default)
         {
             double elapsed = 0;
             double duration = delayTimeSpan.TotalSeconds - 1e-6;
-            return UniTaskLoop.Wait(delayTiming, cancellationToken,
+            return UniTaskLoop.Wait(PlayerLoopTiming.Update, cancellationToken,
                 () => (elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime) >= duration);
         }
 

@@ -9,13 +9,13 @@ using UnityEngine;
 namespace Cysharp.Threading.Tasks
 {
     /// <summary>
-    /// Pending waits per phase: fixed steps (Engine.PhysicsPhase), after Update (Engine.AfterUpdate) and after
-    /// LateUpdate (Engine.AfterLateUpdate). A wait never completes in the frame (or fixed step) it was made in.
+    /// Pending waits per phase: fixed steps (Engine.PhysicsPhase) and after Update (Engine.AfterUpdate).
+    /// A wait never completes in the frame (or fixed step) it was made in.
     /// Continuations that arrive from other threads are run at the next AfterUpdate.
     /// </summary>
     internal static class UniTaskLoop
     {
-        private static readonly List<Func<bool>>[] _loops = { new List<Func<bool>>(), new List<Func<bool>>(), new List<Func<bool>>() };
+        private static readonly List<Func<bool>>[] _loops = { new List<Func<bool>>(), new List<Func<bool>>() };
         private static readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
         private static long _fixedSteps;
         private static int _gameThread = Environment.CurrentManagedThreadId;
@@ -36,7 +36,6 @@ namespace Cysharp.Threading.Tasks
                 }
                 Tick(1);
             };
-            Engine.AfterLateUpdate += () => Tick(2);
             Engine.Resetting += () =>
             {
                 foreach (List<Func<bool>> loop in _loops)

@@ -1,5 +1,5 @@
 // Small replacement for UniTask's Unity and DOTween integration (Cysharp.Threading.Tasks), written from its callers
-// in src/: awaiting an AsyncOperation and a Tween.
+// in src/: UniTask views of an AsyncOperation and a Tween.
 using System.Threading;
 using DG.Tweening;
 using UnityEngine;
@@ -26,8 +26,6 @@ namespace Cysharp.Threading.Tasks
             asyncOperation.completed += _ => promise.TrySetResult();
             return new UniTask(promise);
         }
-
-        public static UniTask.Awaiter GetAwaiter(this AsyncOperation asyncOperation) => asyncOperation.ToUniTask().GetAwaiter();
 
         /// <summary>
         /// Completes when the tween ends or is killed; if the token is cancelled, the tween is killed at the next tween
