@@ -39,10 +39,10 @@ namespace DG.Tweening
         }
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-            => Tweener.Create(null, () => getter(), v => setter(v), endValue, duration, LerpFloat);
+            => Tweener.Create(null, getter, setter, endValue, duration, LerpFloat);
 
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-            => Tweener.Create(null, () => getter(), v => setter(v), endValue, duration, LerpColor);
+            => Tweener.Create(null, getter, setter, endValue, duration, LerpColor);
 
         public static Sequence Sequence() => Add(new Sequence());
 

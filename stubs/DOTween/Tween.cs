@@ -86,7 +86,7 @@ namespace DG.Tweening
             _apply = apply;
         }
 
-        internal static Tweener Create<T>(object target, Func<T> getter, Action<T> setter, T endValue, float duration,
+        internal static Tweener Create<T>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration,
             Func<T, T, float, T> lerp)
         {
             T start = default;
@@ -156,10 +156,7 @@ namespace DG.Tweening
             _lastStart = start;
             _items.Add((start, tween));
             Duration = Math.Max(Duration, start + tween.Duration);
-            Killed += () =>
-            {
-                tween.Kill(false);
-            };
+            Killed += () => tween.Kill(false);
             return this;
         }
     }
