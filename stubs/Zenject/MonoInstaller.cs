@@ -6,9 +6,7 @@ namespace Zenject
     /// <summary>A scene or project component that adds bindings to its context's container.</summary>
     public class MonoInstaller : MonoBehaviour
     {
-        private DiContainer _container;
-
-        protected DiContainer Container => _container;
+        protected DiContainer Container { get; private set; }
 
         public virtual void InstallBindings()
         {
@@ -16,7 +14,7 @@ namespace Zenject
 
         internal void Install(DiContainer container)
         {
-            _container = container;
+            Container = container;
             InstallBindings();
         }
     }
