@@ -48,7 +48,8 @@ namespace BeachChaos.Host
 
         /// <summary>
         /// Sets a field by name, looking through the base classes. A string given for a field of an
-        /// asset type is loaded from Resources; an array of strings likewise becomes an asset array.
+        /// asset type is loaded from Resources; an array given for a List field fills the list, its
+        /// strings likewise loaded.
         /// </summary>
         public static void Set(object target, string fieldName, object value)
         {
@@ -61,20 +62,7 @@ namespace BeachChaos.Host
         {
             if (value is string path && typeof(Object).IsAssignableFrom(type))
                 return Resources.Load(path, type);
-            if (value is string[] paths && type.IsArray)
-            {
-                var array = Array.CreateInstance(type.GetElementType(), paths.Length);
-                for (int i = 0; i < paths.Length; i++)
-                    array.SetValue(Convert(paths[i], type.GetElementType()), i);
-                return array;
-            }
-            if (value is Array source && type.IsArray && source.GetType() != type)
-            {
-                var array = Array.CreateInstance(type.GetElementType(), source.Length);
-                Array.Copy(source, array, source.Length);
-                return array;
-            }
-            if (value != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>) && value is Array items)
+            if (value is Array items && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
             {
                 var list = (System.Collections.IList)Activator.CreateInstance(type);
                 foreach (var item in items)
@@ -119,7 +107,7 @@ namespace BeachChaos.Host
                         continue;
 
                     var own = fieldType == typeof(GameObject) || typeof(Transform).IsAssignableFrom(fieldType) ? null : component.GetComponent(fieldType);
-                    if (own != null || fieldType.IsAbstract)
+                    if (own != null)
                     {
                         field.SetValue(component, own);
                         continue;
