@@ -27,10 +27,11 @@ namespace BeachChaos.Host
     {
         private bool _isProjectStarted;
 
-        public Game(string playerPrefsPath, int seed = 1)
+        public Game(string playerPrefsPath)
         {
             Engine.Reset();
-            UnityEngine.Random.InitState(seed);
+            // A fixed seed, so that a run of the same commands goes the same way.
+            UnityEngine.Random.InitState(1);
             Engine.ResourcesPath = FindResources();
             Engine.PlayerPrefsPath = playerPrefsPath;
 
@@ -61,7 +62,7 @@ namespace BeachChaos.Host
             projectObject.AddComponent<ProjectContext>().Installers = new MonoInstaller[] { projectObject.AddComponent<ProjectInstaller>() };
         }
 
-        public static string FindResources()
+        private static string FindResources()
         {
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {
@@ -120,7 +121,7 @@ namespace BeachChaos.Host
             }
         }
 
-        public void Press(string key)
+        private static void Press(string key)
         {
             Hold(key, 0f);
         }
@@ -128,7 +129,7 @@ namespace BeachChaos.Host
         /// <summary>
         /// Holds the key for the given seconds (at least one frame), then releases it.
         /// </summary>
-        public void Hold(string key, float seconds)
+        private static void Hold(string key, float seconds)
         {
             InputSystem.SetControl(ControlPath(key), true);
             Engine.Step();
@@ -137,13 +138,13 @@ namespace BeachChaos.Host
             Engine.Step();
         }
 
-        public void Look(float dx, float dy)
+        private static void Look(float dx, float dy)
         {
             InputSystem.QueueMouseDelta(new Vector2(dx, dy));
             Engine.Step();
         }
 
-        public void Scroll(float dy)
+        private static void Scroll(float dy)
         {
             InputSystem.QueueScroll(dy);
             Engine.Step();
@@ -153,7 +154,7 @@ namespace BeachChaos.Host
         /// Clicks as a pointer would: enter, down, up, click, exit on the button's (or toggle's)
         /// object; of several with one name, the one-based index picks as `screen` lists them.
         /// </summary>
-        public bool Click(string name, int index = 1)
+        private static bool Click(string name, int index)
         {
             var button = Active<Selectable>().Where(b => b.name == name).Skip(index - 1).FirstOrDefault();
             if (button == null)
@@ -188,7 +189,7 @@ namespace BeachChaos.Host
             }
         }
 
-        public bool Slide(string name, float value)
+        private static bool Slide(string name, float value)
         {
             var slider = Active<Slider>().FirstOrDefault(s => s.name == name && s.IsInteractable());
             if (slider == null)
