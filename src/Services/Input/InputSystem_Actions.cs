@@ -44,13 +44,6 @@ public partial class @InputSystem_Actions : IDisposable
         m_Global.Dispose();
     }
 
-    public void Enable()
-    {
-        m_Player.Enable();
-        m_UI.Enable();
-        m_Global.Enable();
-    }
-
     public void Disable()
     {
         m_Player.Disable();
@@ -75,7 +68,6 @@ public partial class @InputSystem_Actions : IDisposable
         public InputAction @QuickSlot3 => m_Map.FindAction("QuickSlot3");
         public InputAction @MouseScroll => m_Map.FindAction("MouseScroll");
         public InputAction @Inventory => m_Map.FindAction("Inventory");
-        public InputActionMap Get() { return m_Map; }
         public void Enable() { m_Map.Enable(); }
         public void Disable() { m_Map.Disable(); }
     }
@@ -86,7 +78,6 @@ public partial class @InputSystem_Actions : IDisposable
     {
         private readonly InputActionMap m_Map;
         public UIActions(InputActionMap map) { m_Map = map; }
-        public InputActionMap Get() { return m_Map; }
         public void Enable() { m_Map.Enable(); }
         public void Disable() { m_Map.Disable(); }
     }
@@ -98,9 +89,7 @@ public partial class @InputSystem_Actions : IDisposable
         private readonly InputActionMap m_Map;
         public GlobalActions(InputActionMap map) { m_Map = map; }
         public InputAction @Esc => m_Map.FindAction("Esc");
-        public InputActionMap Get() { return m_Map; }
         public void Enable() { m_Map.Enable(); }
-        public void Disable() { m_Map.Disable(); }
     }
     public GlobalActions @Global => new GlobalActions(m_Global);
 }
