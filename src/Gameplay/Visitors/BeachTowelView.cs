@@ -9,8 +9,6 @@ namespace BeachChaos.Gameplay.Visitors
     /// </summary>
     public class BeachTowelView : MonoBehaviour
     {
-        [SerializeField] private MeshFilter _meshFilter;
-        [SerializeField] private MeshRenderer _meshRenderer;
         [SerializeField] private Vector3 _itemOffset = new Vector3(0f, 0.1f, 0f);
 
         private VisitorBrain _owner;
@@ -18,18 +16,16 @@ namespace BeachChaos.Gameplay.Visitors
         private LootItemView _item;
 
         /// <summary>
-        /// A null mesh or material keeps the towel's default look.
+        /// A null mesh or material keeps the towel's default look; the towel has a MeshFilter and
+        /// a MeshRenderer, as both the prefab and VisitorBrain's bare towel do.
         /// </summary>
         public void Initialize(VisitorBrain owner, Mesh mesh, Material material)
         {
             _owner = owner;
-            if (_meshFilter == null) _meshFilter = GetComponent<MeshFilter>();
-            if (_meshRenderer == null) _meshRenderer = GetComponent<MeshRenderer>();
-
-            if (mesh != null && _meshFilter != null)
-                _meshFilter.sharedMesh = mesh;
-            if (material != null && _meshRenderer != null)
-                _meshRenderer.sharedMaterial = material;
+            if (mesh != null)
+                GetComponent<MeshFilter>().sharedMesh = mesh;
+            if (material != null)
+                GetComponent<MeshRenderer>().sharedMaterial = material;
         }
 
         public void PlaceItem(LootItemData data, ILootSpawnerService lootSpawner)

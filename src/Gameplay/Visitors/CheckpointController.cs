@@ -12,7 +12,7 @@ namespace BeachChaos.Gameplay.Visitors
     /// waiting point. The visitor's brain stays disabled until it is admitted, so it does not
     /// update before Initialize.
     /// </summary>
-    public class CheckpointController : ITickable, System.IDisposable
+    public class CheckpointController : ITickable
     {
         private readonly DiContainer _container;
         private readonly IBeachRegulationService _regulationService;
@@ -156,12 +156,6 @@ namespace BeachChaos.Gameplay.Visitors
             if (visitors[index] != null)
                 Object.Destroy(visitors[index].gameObject);
             visitors.RemoveAt(index);
-        }
-
-        public void Dispose()
-        {
-            _admitted.Clear();
-            _rejected.Clear();
         }
     }
 }
