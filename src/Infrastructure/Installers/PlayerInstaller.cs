@@ -54,8 +54,8 @@ namespace BeachChaos.Infrastructure.Installers
             // The whistle subscribes to input in its constructor, so it is built with the scene.
             Container.BindInterfacesTo<PlayerWhistleController>().AsSingle().NonLazy();
 
-            Container.BindInterfacesAndSelfTo<HandsTool>().AsSingle();
-            Container.BindInterfacesAndSelfTo<ShovelTool>().AsSingle();
+            Container.BindInterfacesTo<HandsTool>().AsSingle();
+            Container.BindInterfacesTo<ShovelTool>().AsSingle();
             Container.BindInterfacesAndSelfTo<MetalDetectorTool>().AsSingle();
             Container.BindInterfacesAndSelfTo<PlayerToolController>().AsSingle();
 

@@ -19,7 +19,7 @@ namespace BeachChaos.Infrastructure.Installers
             Container.BindInterfacesTo<UIManager>().AsSingle();
             Container.BindInterfacesTo<AudioService>().AsSingle();
             Container.BindInterfacesTo<SceneLoaderService>().AsSingle();
-            Container.BindInterfacesAndSelfTo<GameStateMachine>().AsSingle();
+            Container.BindInterfacesTo<GameStateMachine>().AsSingle();
         }
     }
 }
