@@ -122,7 +122,9 @@ namespace BeachChaos.Host
             return SceneKit.Add<CheckpointView>(gate,
                 "_spawnPoint", Point("SpawnPoint", 45f, -12f),
                 "_waitingPoint", Point("WaitingPoint", 32.5f, -11f),
+                "_beachEntrancePoint", Point("BeachEntrancePoint", 30f, -6f),
                 "_rejectExitPoint", Point("RejectExitPoint", 45f, -22f),
+                "_waterPoint", Point("WaterPoint", 30f, 16f),
                 "_waterPoints", new[] { Point("WaterPoint1", 20f, 14f), Point("WaterPoint2", 30f, 18f), Point("WaterPoint3", 40f, 14f) },
                 "_beachRelaxSpots", new[] { Point("RelaxSpot1", 12f, -1f), Point("RelaxSpot2", 20f, -2f), Point("RelaxSpot3", 28f, -1f), Point("RelaxSpot4", 36f, -2f), Point("RelaxSpot5", 44f, -1f), Point("RelaxSpot6", 52f, -2f) });
         }
