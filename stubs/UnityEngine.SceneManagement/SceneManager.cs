@@ -4,23 +4,22 @@ using System;
 
 namespace UnityEngine.SceneManagement
 {
-    /// <summary>How a load treats the scenes already loaded.</summary>
+    /// <summary>How a load treats the scenes already loaded: only Single, which replaces them.</summary>
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     /// <summary>Loads scenes through the Engine and names the active one.</summary>
     public static class SceneManager
     {
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
-            Engine.QueueSceneLoad(sceneName, mode);
+            Engine.QueueSceneLoad(sceneName);
 
         public static Scene GetActiveScene() => new Scene(Engine.ActiveScene);
     }
 
-    /// <summary>A handle to a loaded (or unloaded) scene; default is invalid.</summary>
+    /// <summary>A handle to one scene instance; handles to the same instance are equal.</summary>
     public readonly struct Scene : IEquatable<Scene>
     {
         private readonly SceneInfo _info;
@@ -28,15 +27,12 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneInfo info) => _info = info;
 
         public string name => _info?.Name;
-        public bool isLoaded => _info != null && _info.IsLoaded;
-
-        public bool IsValid() => _info != null;
 
         public bool Equals(Scene other) => ReferenceEquals(_info, other._info);
 
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
 
-        public override int GetHashCode() => _info?.Handle ?? 0;
+        public override int GetHashCode() => _info?.GetHashCode() ?? 0;
 
         public static bool operator ==(Scene a, Scene b) => a.Equals(b);
 
@@ -46,12 +42,8 @@ namespace UnityEngine.SceneManagement
     /// <summary>The Engine's record of one scene instance.</summary>
     internal sealed class SceneInfo
     {
-        private static int _nextHandle;
-
         internal SceneInfo(string name) => Name = name;
 
         internal string Name { get; }
-        internal int Handle { get; } = ++_nextHandle;
-        internal bool IsLoaded { get; set; } = true;
     }
 }

@@ -4,14 +4,12 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>Progress of a scene load; `completed` fires once, at once for late subscribers.</summary>
+    /// <summary>A scene load; `completed` fires once, at once for late subscribers.</summary>
     public class AsyncOperation
     {
         private Action<AsyncOperation> _completed;
 
         public bool isDone { get; private set; }
-        public float progress { get; private set; }
-        public bool allowSceneActivation { get; set; } = true;
 
         public event Action<AsyncOperation> completed
         {
@@ -29,12 +27,9 @@ namespace UnityEngine
             remove => _completed -= value;
         }
 
-        internal void SetProgress(float value) => progress = value;
-
         internal void Complete()
         {
             isDone = true;
-            progress = 1f;
             Action<AsyncOperation> handlers = _completed;
             _completed = null;
             try

@@ -22,8 +22,8 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<Component> _pendingAwake = new List<Component>();
         private static readonly List<(Object obj, double due)> _pendingDestroy = new List<(Object, double)>();
-        private static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> _pendingLoads =
-            new List<(string, LoadSceneMode, AsyncOperation)>();
+        private static readonly List<(string name, AsyncOperation op)> _pendingLoads =
+            new List<(string, AsyncOperation)>();
         private static SceneInfo _buildScene;
         private static int _sequence;
 
@@ -338,7 +338,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogException(e, b);
+                Debug.LogException(e);
             }
         }
 
@@ -392,7 +392,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyNow(Object obj)
+        private static void DestroyNow(Object obj)
         {
             if (obj is null || obj.IsDestroyed)
             {
@@ -468,7 +468,7 @@ namespace UnityEngine
             (c as MonoBehaviour)?.CancelDestroyToken();
         }
 
-        internal static AsyncOperation QueueSceneLoad(string name, LoadSceneMode mode)
+        internal static AsyncOperation QueueSceneLoad(string name)
         {
             if (name == null || !_sceneBuilders.ContainsKey(name))
             {
@@ -476,7 +476,7 @@ namespace UnityEngine
                 return null;
             }
             var op = new AsyncOperation();
-            _pendingLoads.Add((name, mode, op));
+            _pendingLoads.Add((name, op));
             return op;
         }
 
@@ -486,39 +486,22 @@ namespace UnityEngine
             _pendingLoads.Clear();
             foreach (var load in loads)
             {
-                if (!load.op.allowSceneActivation)
-                {
-                    load.op.SetProgress(0.9f);
-                    _pendingLoads.Add(load);
-                    continue;
-                }
-                LoadScene(load.name, load.mode);
+                LoadScene(load.name);
                 load.op.Complete();
             }
         }
 
-        private static void LoadScene(string name, LoadSceneMode mode)
+        /// <summary>Destroys the old scene's objects (not those under DontDestroyOnLoad), then builds the new active one.</summary>
+        private static void LoadScene(string name)
         {
-            if (mode == LoadSceneMode.Single)
+            foreach (GameObject go in _live.ToArray())
             {
-                foreach (GameObject go in _live.ToArray())
+                if (IsLive(go) && go.Scene != DontDestroyScene && go.transform.parent is null)
                 {
-                    if (IsLive(go) && go.Scene != DontDestroyScene && go.transform.parent is null)
-                    {
-                        DestroyGameObject(go);
-                    }
-                }
-                if (ActiveScene != null)
-                {
-                    ActiveScene.IsLoaded = false;
+                    DestroyGameObject(go);
                 }
             }
-            var scene = new SceneInfo(name);
-            if (mode == LoadSceneMode.Single)
-            {
-                ActiveScene = scene;
-            }
-            _buildScene = scene;
+            ActiveScene = _buildScene = new SceneInfo(name);
             try
             {
                 _sceneBuilders[name]();
