@@ -19,20 +19,12 @@ namespace UnityEngine
     {
         public static void Log(object message) => Write(LogType.Log, message, string.Empty);
 
-        public static void Log(object message, Object context) => Log(message);
-
         public static void LogWarning(object message) => Write(LogType.Warning, message, string.Empty);
-
-        public static void LogWarning(object message, Object context) => LogWarning(message);
 
         public static void LogError(object message) => Write(LogType.Error, message, string.Empty);
 
-        public static void LogError(object message, Object context) => LogError(message);
-
         public static void LogException(Exception exception) =>
             Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.ToString());
-
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         private static void Write(LogType type, object message, string stackTrace)
         {

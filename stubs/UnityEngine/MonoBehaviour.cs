@@ -39,7 +39,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, this);
+                    Debug.LogException(e);
                 }
             }
         }
