@@ -40,8 +40,7 @@ namespace UnityEngine
     public enum CursorLockMode
     {
         None,
-        Locked,
-        Confined
+        Locked
     }
 
     /// <summary>Cursor state (nothing is shown).</summary>

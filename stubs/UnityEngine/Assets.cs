@@ -1,5 +1,5 @@
-// Stand-in for Unity's art assets (UnityEngine): AudioClip, Sprite, Texture2D, Mesh, Material and
-// Shader as named placeholders; nothing is drawn or heard.
+// Stand-in for Unity's art assets (UnityEngine): AudioClip, Sprite, Mesh, Material and Shader as
+// named placeholders; nothing is drawn or heard.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,11 +15,6 @@ namespace UnityEngine
 
     /// <summary>An image placeholder.</summary>
     public class Sprite : Object
-    {
-    }
-
-    /// <summary>A texture placeholder.</summary>
-    public class Texture2D : Object
     {
     }
 
@@ -46,8 +41,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A material placeholder keeping its shader, main colour and the float properties set on it;
-    /// it has "_Color" and every property that was set.
+    /// A material placeholder keeping its main colour and the float properties set on it; it has
+    /// "_Color" and every property that was set.
     /// </summary>
     public class Material : Object
     {
@@ -57,13 +52,11 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader?.name ?? string.Empty;
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             _color = source._color;
             _floats = new Dictionary<int, float>(source._floats);
             name = source.name;
@@ -72,9 +65,6 @@ namespace UnityEngine
         internal Material()
         {
         }
-
-        [field: SerializeField]
-        public Shader shader { get; set; }
 
         public Color color
         {

@@ -15,14 +15,8 @@ namespace UnityEngine
     /// objects, arrays and lists, [Serializable] classes, LayerMask as a number or layer names.
     /// A key matches a field by its name, or ignoring a leading "_" / "m_" and case.
     /// </summary>
-    public static class JsonUtility
+    internal static class JsonUtility
     {
-        public static T FromJson<T>(string json)
-        {
-            using JsonDocument doc = JsonDocument.Parse(json);
-            return (T)Read(doc.RootElement, typeof(T));
-        }
-
         internal static void Fill(object target, JsonElement json)
         {
             if (json.ValueKind != JsonValueKind.Object)

@@ -27,9 +27,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => Array.IndexOf(_names, layerName);
 
-        public static string LayerToName(int layer) =>
-            layer >= 0 && layer < _names.Length ? _names[layer] ?? string.Empty : string.Empty;
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -7,8 +7,7 @@ namespace UnityEngine
     /// <summary>Sort order of Object.FindObjectsByType.</summary>
     public enum FindObjectsSortMode
     {
-        None,
-        InstanceID
+        None
     }
 
     /// <summary>
@@ -34,8 +33,6 @@ namespace UnityEngine
 
         internal bool IsDestroyed { get; set; }
 
-        public int GetInstanceID() => _instanceId;
-
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         public override bool Equals(object other) => other is Object o ? this == o : other is null && IsDestroyed;
@@ -58,18 +55,10 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
             Clone(original, parent, false, null);
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            Clone(original, parent, worldPositionStays, null);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             Clone(original, null, false, (position, rotation));
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent)
-            where T : Object => Clone(original, parent, false, (position, rotation));
-
         public static void Destroy(Object obj, float t = 0f) => Engine.DestroyLater(obj, t);
-
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -80,15 +69,8 @@ namespace UnityEngine
             }
         }
 
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object
-        {
-            List<T> found = Engine.AllComponents<T>(false);
-            if (sortMode == FindObjectsSortMode.InstanceID)
-            {
-                found.Sort((a, b) => a.GetInstanceID().CompareTo(b.GetInstanceID()));
-            }
-            return found.ToArray();
-        }
+        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
+            Engine.AllComponents<T>(false).ToArray();
 
         /// <summary>
         /// Copies the hierarchy (or ScriptableObject) with its serialized fields; references into

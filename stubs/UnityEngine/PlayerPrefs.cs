@@ -7,7 +7,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    /// <summary>Int, float and string preferences that outlive the run.</summary>
+    /// <summary>Int and float preferences that outlive the run.</summary>
     public static class PlayerPrefs
     {
         private static readonly JsonSerializerOptions _options = new JsonSerializerOptions
@@ -23,22 +23,9 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) =>
             Load().Floats.TryGetValue(key, out float v) ? v : defaultValue;
 
-        public static string GetString(string key, string defaultValue = "") =>
-            Load().Strings.TryGetValue(key, out string v) ? v : defaultValue;
-
         public static void SetInt(string key, int value) => Set(key, s => s.Ints[key] = value);
 
         public static void SetFloat(string key, float value) => Set(key, s => s.Floats[key] = value);
-
-        public static void SetString(string key, string value) => Set(key, s => s.Strings[key] = value);
-
-        public static bool HasKey(string key)
-        {
-            Store s = Load();
-            return s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key) || s.Strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key) => Set(key, null);
 
         public static void Save()
         {
@@ -65,8 +52,7 @@ namespace UnityEngine
             Store s = Load();
             s.Ints.Remove(key);
             s.Floats.Remove(key);
-            s.Strings.Remove(key);
-            write?.Invoke(s);
+            write(s);
             Save();
         }
 
@@ -98,7 +84,6 @@ namespace UnityEngine
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
-            public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
     }
 }

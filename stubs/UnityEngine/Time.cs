@@ -9,7 +9,6 @@ namespace UnityEngine
     public static class Time
     {
         private static double _time;
-        private static double _unscaledTime;
         private static double _fixedTime;
         private static double _accumulator;
         private static float _deltaTime;
@@ -21,12 +20,8 @@ namespace UnityEngine
         public static float time => InFixedStep ? (float)_fixedTime : (float)_time;
         public static double timeAsDouble => InFixedStep ? _fixedTime : _time;
         public static float deltaTime => InFixedStep ? fixedDeltaTime : _deltaTime;
-        public static float unscaledTime => (float)_unscaledTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
-        public static float fixedTime => (float)_fixedTime;
-        public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
-        public static float realtimeSinceStartup => (float)_unscaledTime;
-        public static int frameCount => Engine.FrameCount;
+        public static float fixedDeltaTime => Engine.FrameTime;
 
         public static float timeScale
         {
@@ -38,7 +33,6 @@ namespace UnityEngine
         {
             _unscaledDeltaTime = dt;
             _deltaTime = dt * _timeScale;
-            _unscaledTime += dt;
             _time += _deltaTime;
             _accumulator += _deltaTime;
         }
@@ -56,10 +50,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            _time = _unscaledTime = _fixedTime = _accumulator = 0;
+            _time = _fixedTime = _accumulator = 0;
             _deltaTime = _unscaledDeltaTime = 0f;
             _timeScale = 1f;
-            fixedDeltaTime = Engine.FrameTime;
             InFixedStep = false;
         }
     }

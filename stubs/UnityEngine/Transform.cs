@@ -75,11 +75,8 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Transform GetChild(int index) => Children[index];
-
-        public int GetSiblingIndex() => _parent is null ? 0 : _parent.Children.IndexOf(this);
 
         public void SetSiblingIndex(int index)
         {
@@ -89,8 +86,6 @@ namespace UnityEngine
                 _parent.Children.Insert(System.Math.Clamp(index, 0, _parent.Children.Count), this);
             }
         }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 

@@ -6,7 +6,6 @@ namespace UnityEngine
     /// <summary>Float math helpers, as in Unity.</summary>
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
 
