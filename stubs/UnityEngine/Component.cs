@@ -22,12 +22,6 @@ namespace UnityEngine
             set => _gameObject.name = value;
         }
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
         internal void Bind(GameObject owner) => _gameObject = owner;
 
         public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
@@ -53,8 +47,6 @@ namespace UnityEngine
         public Component GetComponent(System.Type type) => _gameObject.GetComponent(type);
 
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
-
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) =>
             _gameObject.GetComponentInChildren<T>(includeInactive);

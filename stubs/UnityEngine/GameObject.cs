@@ -14,10 +14,6 @@ namespace UnityEngine
         private bool _activeSelf = true;
         private Transform _transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(Engine.SceneForNewObjects, name)
         {
         }
@@ -45,7 +41,6 @@ namespace UnityEngine
         internal bool Listed { get; set; }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public Scene scene => new Scene(Scene);

@@ -15,12 +15,6 @@ namespace UnityEngine
         [SerializeField]
         private int _mask;
 
-        public int value
-        {
-            get => _mask;
-            set => _mask = value;
-        }
-
         public static implicit operator int(LayerMask mask) => mask._mask;
 
         public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };

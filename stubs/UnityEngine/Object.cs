@@ -48,8 +48,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => !(o is null) && !o.IsDestroyed;
-
         public static T Instantiate<T>(T original) where T : Object => Clone(original, null, true, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>

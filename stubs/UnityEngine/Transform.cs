@@ -78,33 +78,14 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => Children[index];
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if (!(_parent is null))
             {
                 _parent.Children.Remove(this);
-                _parent.Children.Insert(System.Math.Clamp(index, 0, _parent.Children.Count), this);
+                _parent.Children.Add(this);
             }
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        /// <summary>Direct child by name, or a path of names separated by '/'.</summary>
-        public Transform Find(string n)
-        {
-            Transform current = this;
-            foreach (string part in n.Split('/'))
-            {
-                current = current.Children.Find(c => c.name == part);
-                if (current is null)
-                {
-                    return null;
-                }
-            }
-            return current;
-        }
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
