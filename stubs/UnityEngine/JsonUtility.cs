@@ -4,15 +4,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// Reads JSON into public and [SerializeField] fields: enums by name or number, Vector/Color as
-    /// objects, arrays and lists, [Serializable] classes, LayerMask as a number or layer names.
+    /// Reads JSON into public and [SerializeField] fields: enums by name, Vector/Color as objects,
+    /// arrays and lists, [Serializable] classes, LayerMask as a number.
     /// A key matches a field by its name, or ignoring a leading "_" / "m_" and case.
     /// </summary>
     internal static class JsonUtility
@@ -67,33 +66,27 @@ namespace UnityEngine
             }
             if (t == typeof(string))
             {
-                return e.ValueKind == JsonValueKind.String ? e.GetString() : e.GetRawText();
+                return e.GetString();
             }
             if (t == typeof(bool))
             {
-                return e.ValueKind == JsonValueKind.Number ? e.GetDouble() != 0 : e.ValueKind == JsonValueKind.True;
+                return e.GetBoolean();
             }
             if (t.IsEnum)
             {
-                return e.ValueKind == JsonValueKind.String
-                    ? Enum.Parse(t, e.GetString(), true) : Enum.ToObject(t, e.GetInt64());
+                return Enum.Parse(t, e.GetString(), true);
             }
             if (t.IsPrimitive)
             {
-                double d = e.ValueKind == JsonValueKind.String
-                    ? double.Parse(e.GetString(), CultureInfo.InvariantCulture) : e.GetDouble();
-                return Convert.ChangeType(d, t, CultureInfo.InvariantCulture);
+                return Convert.ChangeType(e.GetDouble(), t, CultureInfo.InvariantCulture);
             }
             if (typeof(Object).IsAssignableFrom(t))
             {
-                return e.ValueKind == JsonValueKind.String ? Resources.Load(e.GetString(), t) : null;
+                return Resources.Load(e.GetString(), t);
             }
-            if (t == typeof(LayerMask) && e.ValueKind != JsonValueKind.Object)
+            if (t == typeof(LayerMask))
             {
-                return (LayerMask)(e.ValueKind == JsonValueKind.Number ? e.GetInt32()
-                    : LayerMask.GetMask(e.ValueKind == JsonValueKind.String
-                        ? e.GetString().Split(',', StringSplitOptions.TrimEntries)
-                        : ReadList(e, typeof(string)).Cast<string>().ToArray()));
+                return (LayerMask)e.GetInt32();
             }
             if (t.IsArray)
             {
