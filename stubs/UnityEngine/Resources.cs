@@ -18,8 +18,9 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
+        /// <summary>A placeholder named after the file, kept as if at "builtin/NAME".</summary>
         public static T GetBuiltinResource<T>(string path) where T : Object =>
-            Load("builtin:" + Path.GetFileNameWithoutExtension(path), typeof(T)) as T;
+            Load<T>("builtin/" + Path.GetFileNameWithoutExtension(path));
 
         internal static void ClearCache() => _cache.Clear();
 
@@ -41,7 +42,7 @@ namespace UnityEngine
             }
             string name = path.Substring(path.LastIndexOf('/') + 1);
             string file = Path.Combine(Engine.ResourcesPath ?? string.Empty, path + ".json");
-            if (!path.StartsWith("builtin:") && File.Exists(file))
+            if (File.Exists(file))
             {
                 using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
                 Type actual = type;
@@ -65,7 +66,7 @@ namespace UnityEngine
                 return null;
             }
             Object placeholder = (Object)Serialization.Create(type);
-            placeholder.name = name.Replace("builtin:", string.Empty);
+            placeholder.name = name;
             return _cache[path] = placeholder;
         }
 
