@@ -83,7 +83,9 @@ namespace UnityEngine
                 foreach (var required in new[] { require.m_Type0, require.m_Type1 })
                 {
                     if (required != null && !required.IsAbstract && GetComponent(required) == null)
+                    {
                         AddComponent(required);
+                    }
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);

@@ -37,9 +37,9 @@ namespace UnityEngine
             return _fields[t] = list.ToArray();
         }
 
-        internal static bool IsSerializable(Type t)
+        private static bool IsSerializable(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t))
+            if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
             {
                 return true;
             }
