@@ -15,20 +15,11 @@ namespace UnityEngine
         [SerializeField]
         private int _mask;
 
-        public int value
-        {
-            get => _mask;
-            set => _mask = value;
-        }
-
         public static implicit operator int(LayerMask mask) => mask._mask;
 
         public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };
 
         public static int NameToLayer(string layerName) => Array.IndexOf(_names, layerName);
-
-        public static string LayerToName(int layer) =>
-            layer >= 0 && layer < _names.Length ? _names[layer] ?? string.Empty : string.Empty;
 
         public static int GetMask(params string[] layerNames)
         {
