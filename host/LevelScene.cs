@@ -98,7 +98,9 @@ namespace BeachChaos.Host
             SceneKit.Add<Rigidbody>(player).freezeRotation = true;
 
             var cameraRoot = SceneKit.Go("CameraRoot", player.transform, new Vector3(0f, 1.6f, 0f));
-            SceneKit.Go("Main Camera", cameraRoot.transform).AddComponent<Camera>();
+            var mainCamera = SceneKit.Go("Main Camera", cameraRoot.transform);
+            mainCamera.tag = "MainCamera";
+            mainCamera.AddComponent<Camera>();
             var view = SceneKit.Add<PlayerView>(player, "_cameraRoot", cameraRoot.transform,
                 "_groundCheck", SceneKit.Go("GroundCheck", player.transform, new Vector3(0f, 0.1f, 0f)).transform,
                 "_handSocket", SceneKit.Go("HandSocket", cameraRoot.transform, new Vector3(0.3f, -0.3f, 0.5f)).transform);

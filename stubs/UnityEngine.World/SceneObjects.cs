@@ -14,15 +14,14 @@ namespace UnityEngine
         public float intensity { get; set; } = 1f;
     }
 
-    /// <summary>A camera; main is the first enabled camera tagged MainCamera, else the first enabled one.</summary>
+    /// <summary>A camera; main is the first enabled camera tagged MainCamera.</summary>
     public sealed class Camera : Behaviour
     {
         public static Camera main
         {
             get
             {
-                Camera[] cameras = Engine.AllComponents<Camera>(false).Where(c => c.isActiveAndEnabled).ToArray();
-                return cameras.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cameras.FirstOrDefault();
+                return Engine.AllComponents<Camera>(false).FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
             }
         }
     }

@@ -41,7 +41,6 @@ namespace UnityEngine
         internal static event Action PhysicsPhase;
         internal static event Action AfterUpdate;
         internal static event Action TweenPhase;
-        internal static event Action AfterLateUpdate;
         internal static event Action Resetting;
 
         internal static SceneInfo ActiveScene { get; private set; }
@@ -90,7 +89,6 @@ namespace UnityEngine
             Raise(AfterUpdate);
             Raise(TweenPhase);
             Tick(Message.LateUpdate);
-            Raise(AfterLateUpdate);
             ProcessDestroys();
             ProcessSceneLoads();
             _live.RemoveAll(g => Unlist(g));
