@@ -24,6 +24,7 @@ namespace UnityEngine.InputSystem
         private readonly List<List<(string Part, string Path)>> _composites = new List<List<(string, string)>>();
         private readonly InputActionType _type;
         private bool _actuated;
+        private bool _isWaitingForRelease;
         private Vector2 _value;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
@@ -48,6 +49,8 @@ namespace UnityEngine.InputSystem
             if (!enabled)
             {
                 enabled = true;
+                // A Button action enabled while its control is held stays quiet until a new press.
+                _isWaitingForRelease = _type == InputActionType.Button && IsActuated(ReadControls());
                 InputSystem.SetEnabled(this, true);
             }
         }
@@ -92,8 +95,12 @@ namespace UnityEngine.InputSystem
         internal void Evaluate()
         {
             Vector2 v = ReadControls();
-            bool actuated = v.x != 0f || v.y != 0f;
-            if (actuated && !_actuated)
+            bool actuated = IsActuated(v);
+            if (_isWaitingForRelease)
+            {
+                _isWaitingForRelease = actuated;
+            }
+            else if (actuated && !_actuated)
             {
                 _actuated = true;
                 _value = v;
@@ -115,7 +122,7 @@ namespace UnityEngine.InputSystem
         internal void ResetSilently()
         {
             enabled = false;
-            _actuated = false;
+            _actuated = _isWaitingForRelease = false;
             _value = new Vector2(0f, 0f);
         }
 
@@ -144,6 +151,11 @@ namespace UnityEngine.InputSystem
             }
 
             return best;
+        }
+
+        private static bool IsActuated(Vector2 v)
+        {
+            return v.x != 0f || v.y != 0f;
         }
 
         private static Vector2 Stronger(Vector2 a, Vector2 b)
