@@ -89,7 +89,8 @@ namespace BeachChaos.Host
                 "_swimmingCard", RuleCard(rules.transform, "Swimming", "Купание", "Разрешено", "Запрещено"),
                 "_alcoholCard", RuleCard(rules.transform, "Alcohol", "Алкоголь", "Разрешён", "Запрещён"),
                 "_musicCard", RuleCard(rules.transform, "Music", "Громкая музыка", "Разрешена", "Запрещена"),
-                "_ticketPriceCard", RuleCard(rules.transform, "TicketPrice", "Цена билета", "Обычный: 5$", "Повышенный: 10$"));
+                "_ticketPriceCard", RuleCard(rules.transform, "TicketPrice", "Цена билета", "Обычный: 5$", "Повышенный: 10$"),
+                "_pageSound", "Sound/SoundData_PageFlip");
 
             var report = Popup("DayReportPopup", canvas, "Итоги дня");
             var dayReportPopup = SceneKit.Add<DayReportPopupView>(report,
