@@ -127,14 +127,18 @@ namespace BeachChaos.Host
         }
 
         /// <summary>
-        /// Holds the key for the given seconds (at least one frame), then releases it.
+        /// Holds the keys (one, or several joined by +) for the given seconds (at least one frame),
+        /// then releases them together.
         /// </summary>
-        private static void Hold(string key, float seconds)
+        private static void Hold(string keys, float seconds)
         {
-            InputSystem.SetControl(ControlPath(key), true);
+            var paths = keys.Split('+').Select(ControlPath).ToArray();
+            foreach (var path in paths)
+                InputSystem.SetControl(path, true);
             Engine.Step();
             Engine.Run(Math.Max(0f, seconds - Engine.FrameTime));
-            InputSystem.SetControl(ControlPath(key), false);
+            foreach (var path in paths)
+                InputSystem.SetControl(path, false);
             Engine.Step();
         }
 

@@ -85,9 +85,7 @@ namespace BeachChaos.Tests
             Assert.Contains(Playing(), clip => clip.StartsWith("FootstepSand"));
 
             start = body.position;
-            Down("shift", true);
-            Run("hold w 1");
-            Down("shift", false);
+            Run("hold shift+w 1");
             Assert.InRange(Vector3.Distance(start, body.position), config.SprintSpeed - 0.2f, config.SprintSpeed + 0.2f);
 
             Run("wait 0.5", "press space", "wait 0.2");
@@ -294,7 +292,8 @@ namespace BeachChaos.Tests
                 Assert.Equal(count, Text("CounterText"));
             }
 
-            Run("press i", "wait 0.5");
+            // Looking around just before, as a player does, leaves the popup open.
+            Run("look 30 0", "press i", "wait 0.5");
             Assert.Contains("popups: InventoryPopup", Game.Screen());
             var icons = Object.FindObjectsByType<Image>(FindObjectsSortMode.None).Where(i => i.name == "Icon").ToList();
             Assert.Equal(2, icons.Count);

@@ -102,7 +102,9 @@ namespace BeachChaos.Tests
                 Run("wait 1");
             int before = asked();
 
-            Run("look 60 0", "wait 0.2", "press e", "wait 0.5", "click TicketPriceOption1Button", "click SwimmingOption1Button",
+            Run("look 60 0", "wait 0.2", "press e");
+            Assert.Contains("PageFlip", Game.Screen());
+            Run("wait 0.5", "click TicketPriceOption1Button", "click SwimmingOption1Button",
                 "click CloseButton", "wait 0.5", "look -60 0", "wait 0.2");
 
             Assert.Equal(1, regulation.GetActiveOptionIndex(BeachRuleCategory.TicketPrice));
