@@ -150,19 +150,21 @@ namespace BeachChaos.Services.Audio
             _musicSource.loop = loop;
             _musicSource.outputAudioMixerGroup = musicData.OutputGroup;
 
-            // The volume is captured now, so a slider change during a crossfade is replaced when
-            // the fade-in tween finishes.
+            // The fade-in heads for the volume captured now and ends at the volumes in force
+            // when it finishes, so a slider change during a crossfade is kept.
             float targetVolume = musicData.Volume * MusicVolume.Value * MasterVolume.Value;
+            TweenCallback applyVolume = () => _musicSource.volume = musicData.Volume * MusicVolume.Value * MasterVolume.Value;
 
-            // A track that is already playing fades to silence before the clip is swapped, so the
-            // full change takes twice fadeDuration.
+            // A running fade is stopped first. A track that is already playing fades to silence
+            // before the clip is swapped, so the full change takes twice fadeDuration.
+            _musicSource.DOKill();
             if (_musicSource.isPlaying)
             {
                 _musicSource.DOFade(0f, fadeDuration).OnComplete(() =>
                 {
                     _musicSource.clip = clip;
                     _musicSource.Play();
-                    _musicSource.DOFade(targetVolume, fadeDuration);
+                    _musicSource.DOFade(targetVolume, fadeDuration).OnComplete(applyVolume);
                 });
             }
             else
@@ -170,7 +172,7 @@ namespace BeachChaos.Services.Audio
                 _musicSource.clip = clip;
                 _musicSource.volume = 0f;
                 _musicSource.Play();
-                _musicSource.DOFade(targetVolume, fadeDuration);
+                _musicSource.DOFade(targetVolume, fadeDuration).OnComplete(applyVolume);
             }
         }
 
@@ -179,6 +181,7 @@ namespace BeachChaos.Services.Audio
             // The data is cleared before the fade ends, so volume updates stop touching the fading
             // source.
             _currentMusicData = null;
+            _musicSource.DOKill();
             _musicSource.DOFade(0f, fadeDuration).OnComplete(() =>
             {
                 _musicSource.Stop();
@@ -197,15 +200,18 @@ namespace BeachChaos.Services.Audio
             _ambienceSource.outputAudioMixerGroup = ambienceData.OutputGroup;
 
             // Ambience is scaled by the effects volume, the same as UpdateActiveVolumes uses.
+            // The fade-in ends at the volumes in force when it finishes, as for music.
             float targetVolume = ambienceData.Volume * SfxVolume.Value * MasterVolume.Value;
+            TweenCallback applyVolume = () => _ambienceSource.volume = ambienceData.Volume * SfxVolume.Value * MasterVolume.Value;
 
+            _ambienceSource.DOKill();
             if (_ambienceSource.isPlaying)
             {
                 _ambienceSource.DOFade(0f, fadeDuration).OnComplete(() =>
                 {
                     _ambienceSource.clip = clip;
                     _ambienceSource.Play();
-                    _ambienceSource.DOFade(targetVolume, fadeDuration);
+                    _ambienceSource.DOFade(targetVolume, fadeDuration).OnComplete(applyVolume);
                 });
             }
             else
@@ -213,13 +219,14 @@ namespace BeachChaos.Services.Audio
                 _ambienceSource.clip = clip;
                 _ambienceSource.volume = 0f;
                 _ambienceSource.Play();
-                _ambienceSource.DOFade(targetVolume, fadeDuration);
+                _ambienceSource.DOFade(targetVolume, fadeDuration).OnComplete(applyVolume);
             }
         }
 
         public void StopAmbience(float fadeDuration = 1.0f)
         {
             _currentAmbienceData = null;
+            _ambienceSource.DOKill();
             _ambienceSource.DOFade(0f, fadeDuration).OnComplete(() =>
             {
                 _ambienceSource.Stop();
