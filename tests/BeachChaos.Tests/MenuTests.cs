@@ -125,6 +125,20 @@ namespace BeachChaos.Tests
         }
 
         [Fact]
+        public void Music_PlaysInTheMenuAfterAQuickReturn_AndKeepsAVolumeSetWhileItFades()
+        {
+            Run("click NewGameButton", "wait 1", "press esc", "wait 0.2", "press esc", "click MainMenuButton", "wait 5");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.NotNull(Playing("MusicDay"));
+
+            // The day starts 3 s into the level and fades the music out and in again.
+            Run("click NewGameButton", "wait 4", "press esc", "wait 0.5", "click SettingsTabButton", "slide MusicSlider 0",
+                "click ResumeButton", "wait 5");
+            Assert.Equal(0f, Playing("MusicDay").volume);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void HowToPlay_OpensOnceOnAFirstStartAndHoldsTimeWhileOpen()
         {
             StartLevel();
