@@ -11,6 +11,7 @@ using BeachChaos.Gameplay.Tools;
 using BeachChaos.Gameplay.UI.Widgets;
 using BeachChaos.Gameplay.Visitors;
 using BeachChaos.Host;
+using BeachChaos.Services.Input;
 using R3;
 using Unity.Cinemachine;
 using UnityEngine;
@@ -149,6 +150,13 @@ namespace BeachChaos.Tests
             Run("scroll -1", "scroll -1");
             Assert.Equal(ToolType.MetalDetector, tools.ActiveTool.CurrentValue.Type);
             Assert.StartsWith("[ЛКМ] Сканировать", Text("ToolHintsText"));
+
+            // A new player with no tool in hand: the old player's tool change no longer shows.
+            var registry = Resolve<IPlayerRegistry>();
+            registry.Register(new PlayerFacade(registry, player.View, player.Inventory, player.Interaction,
+                new PlayerToolController(Resolve<IInputService>(), new List<ITool>())));
+            Run("press 3");
+            Assert.Null(Text("ToolHintsText"));
             Assert.Empty(Errors);
         }
 
@@ -257,9 +265,10 @@ namespace BeachChaos.Tests
             var bottle = lootSpawner.Spawn(Loot("Bottle"), ahead, Quaternion.identity);
             Run("wait 0.5");
             Assert.Equal("[E] Подобрать: Пластиковая бутылка", Text("PromptText"));
-            Run("press e", "wait 0.5");
+            Run("press e", "press e", "wait 0.5");
             Assert.False(bottle.gameObject.activeInHierarchy);
             Assert.Equal(Loot("Bottle"), inventory.Slots[0].Item.Value);
+            Assert.Equal(1, inventory.Slots[0].Count.Value);
 
             var can = lootSpawner.Spawn(Loot("Can"), ahead, Quaternion.identity);
             Run("wait 0.5", "press mouse0", "wait 0.5");

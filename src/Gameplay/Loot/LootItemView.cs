@@ -50,6 +50,11 @@ namespace BeachChaos.Gameplay.Loot
         private ILootSpawnerService? _spawnerService;
         private Visitors.IVisitorRegistry? _visitorRegistry;
         private Vector3 _initialScale;
+        /// <summary>
+        /// Set by a successful pickup, so a press during the shrink tween does not add the item
+        /// again; OnSpawn clears it.
+        /// </summary>
+        private bool _isTaken;
 
         public Vector3 Position => transform.position;
         /// <summary>
@@ -235,7 +240,7 @@ namespace BeachChaos.Gameplay.Loot
 
         public void Interact()
         {
-            if (_data == null) return;
+            if (_data == null || _isTaken) return;
             Inventory.IInventoryService? inventory = _playerRegistry?.CurrentPlayer.CurrentValue?.Inventory;
             if (inventory == null) return;
 
@@ -243,6 +248,7 @@ namespace BeachChaos.Gameplay.Loot
             // punch-scale shake instead.
             if (inventory.TryAddItem(_data, 1))
             {
+                _isTaken = true;
                 // Добиваем дефолтный звук, если в SO не назначен (защита от AAssets отсутствия в Сцене)
                 if (_defaultPickupSound == null)
                 {
@@ -271,6 +277,7 @@ namespace BeachChaos.Gameplay.Loot
                         // looks right if shown again.
                         gameObject.SetActive(false);
                         transform.localScale = _initialScale;
+                        _isTaken = false;
                     }
                 });
             }
@@ -377,6 +384,7 @@ namespace BeachChaos.Gameplay.Loot
         {
             // Undoes the pickup shrink tween, which leaves the scale at zero before Despawn.
             transform.localScale = _initialScale;
+            _isTaken = false;
             if (_rigidbody != null)
             {
                 _rigidbody.isKinematic = false;

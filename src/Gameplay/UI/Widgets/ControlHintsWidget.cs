@@ -24,6 +24,11 @@ namespace BeachChaos.Gameplay.UI.Widgets
         /// them without touching the outer subscriptions.
         /// </summary>
         private readonly CompositeDisposable _toolDisposables = new CompositeDisposable();
+        /// <summary>
+        /// Holds the current player's ActiveTool subscription, dropped when another player is
+        /// published.
+        /// </summary>
+        private readonly CompositeDisposable _playerDisposables = new CompositeDisposable();
         private IPlayerRegistry _playerRegistry;
 
         [Inject]
@@ -41,12 +46,13 @@ namespace BeachChaos.Gameplay.UI.Widgets
                 return;
             }
 
-            // Subscriptions live until OnDestroy in _disposables; a new player adds another
-            // ActiveTool subscription there without removing the earlier one.
+            // The registry subscription lives until OnDestroy in _disposables; each player's
+            // ActiveTool subscription lives only while that player is current.
             _playerRegistry.CurrentPlayer.Subscribe(player =>
             {
-                // Clears detector subscriptions from the previous player before the new player is
-                // handled.
+                // Clears the previous player's tool and detector subscriptions before the new
+                // player is handled.
+                _playerDisposables.Clear();
                 _toolDisposables.Clear();
 
                 if (player == null || player.Tools == null)
@@ -68,7 +74,7 @@ namespace BeachChaos.Gameplay.UI.Widgets
                         metalDetector.ModeReactive.Subscribe(_ => UpdateToolHints(tool)).AddTo(_toolDisposables);
                         metalDetector.ValuableFilterReactive.Subscribe(_ => UpdateToolHints(tool)).AddTo(_toolDisposables);
                     }
-                }).AddTo(_disposables);
+                }).AddTo(_playerDisposables);
             }).AddTo(_disposables);
         }
 
@@ -146,6 +152,7 @@ namespace BeachChaos.Gameplay.UI.Widgets
         private void OnDestroy()
         {
             _toolDisposables.Dispose();
+            _playerDisposables.Dispose();
             _disposables.Dispose();
         }
     }
