@@ -22,6 +22,7 @@ namespace BeachChaos.Menu
         private Button _button;
         private IAudioService _audioService;
         private Vector3 _originalScale = Vector3.one;
+        private bool _isHovered;
 
         [Inject]
         public void Construct([InjectOptional] IAudioService audioService)
@@ -65,12 +66,14 @@ namespace BeachChaos.Menu
         {
             // Killing running tweens first stops an earlier hover or press tween from fighting the
             // new target.
+            _isHovered = true;
             transform.DOKill();
             transform.DOScale(_originalScale * _hoverScale, _duration).SetEase(Ease.OutQuad);
         }
 
         public void OnPointerExit(PointerEventData eventData)
         {
+            _isHovered = false;
             transform.DOKill();
             transform.DOScale(_originalScale, _duration).SetEase(Ease.OutQuad);
         }
@@ -86,9 +89,9 @@ namespace BeachChaos.Menu
         public void OnPointerUp(PointerEventData eventData)
         {
             transform.DOKill();
-            // Release returns to the hover scale, not the original one, since the pointer is still
-            // over the button; OutBack gives a small overshoot.
-            transform.DOScale(_originalScale * _hoverScale, _duration).SetEase(Ease.OutBack);
+            // Release returns to the hover scale while the pointer is still over the button, else
+            // to the original one; OutBack gives a small overshoot.
+            transform.DOScale(_isHovered ? _originalScale * _hoverScale : _originalScale, _duration).SetEase(Ease.OutBack);
         }
 
         private void OnDisable()

@@ -34,6 +34,8 @@ namespace UnityEngine
 
         public Vector3 normal { get; set; }
 
+        public float distance { get; set; }
+
         public Collider collider { get; internal set; }
     }
 
@@ -96,7 +98,7 @@ namespace UnityEngine
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Cast(origin, direction, radius, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 
-        /// <summary>Colliders the sphere overlaps at the start come back with point zero, as in Unity.</summary>
+        /// <summary>Colliders the sphere overlaps at the start come back with point zero and distance 0, as in Unity.</summary>
         public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -114,7 +116,7 @@ namespace UnityEngine
                 }
                 else if (t <= maxDistance)
                 {
-                    results[count++] = new RaycastHit { point = ray.origin + ray.direction * t - n * radius, normal = n, collider = c };
+                    results[count++] = new RaycastHit { point = ray.origin + ray.direction * t - n * radius, normal = n, distance = t, collider = c };
                 }
             }
             return count;
@@ -158,7 +160,7 @@ namespace UnityEngine
                 if (t >= 0f && t <= best)
                 {
                     best = t;
-                    hit = new RaycastHit { point = origin + d * t - n * radius, normal = n, collider = c };
+                    hit = new RaycastHit { point = origin + d * t - n * radius, normal = n, distance = t, collider = c };
                 }
             }
             return hit.collider != null;

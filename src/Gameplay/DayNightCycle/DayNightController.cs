@@ -65,7 +65,8 @@ namespace BeachChaos.Gameplay.DayNightCycle
             _targetPhase = DayPhase.Day;
             _currentTime = DayDuration;
             _timeRemaining.Value = _currentTime;
-            _transitionProgress = 0f;
+            // A reversed transition goes on from its current blend instead of starting over.
+            _transitionProgress = _isTransitioning ? 1f - _transitionProgress : 0f;
             _isTransitioning = true;
         }
 
@@ -78,7 +79,7 @@ namespace BeachChaos.Gameplay.DayNightCycle
             // The remaining time reads 0 through the transition to night and for the whole of the
             // night.
             _timeRemaining.Value = 0f;
-            _transitionProgress = 0f;
+            _transitionProgress = _isTransitioning ? 1f - _transitionProgress : 0f;
             _isTransitioning = true;
         }
 

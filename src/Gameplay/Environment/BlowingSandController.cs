@@ -63,6 +63,11 @@ namespace BeachChaos.Gameplay.Environment
         /// </summary>
         private Terrain _activeTerrain;
         private IPlayerRegistry _playerRegistry;
+        /// <summary>
+        /// True while the target is the main camera taken as a fallback, so a player registered
+        /// later replaces it.
+        /// </summary>
+        private bool _isCameraFallback;
         
         private void Awake()
         {
@@ -90,7 +95,8 @@ namespace BeachChaos.Gameplay.Environment
 
         private void Update()
         {
-            // Runs every frame until a target is found, since the player may register after Start.
+            // Runs every frame until the player is the target, since the player may register
+            // after Start.
             EnsureTarget();
             UpdatePosition();
             UpdateWindDynamics();
@@ -112,20 +118,22 @@ namespace BeachChaos.Gameplay.Environment
 
         private void EnsureTarget()
         {
-            if (_targetToFollow != null) return;
+            if (_targetToFollow != null && !_isCameraFallback) return;
 
-            // Prefers the registered player's view and falls back to the main camera; an assigned
-            // target is never replaced.
+            // Prefers the registered player's view and falls back to the main camera until a
+            // player registers; an assigned target is never replaced.
             var currentPlayer = _playerRegistry?.CurrentPlayer.CurrentValue;
             if (currentPlayer?.View != null)
             {
                 _targetToFollow = currentPlayer.View.transform;
+                _isCameraFallback = false;
                 return;
             }
 
-            if (Camera.main != null)
+            if (_targetToFollow == null && Camera.main != null)
             {
                 _targetToFollow = Camera.main.transform;
+                _isCameraFallback = true;
             }
         }
 
@@ -197,7 +205,7 @@ namespace BeachChaos.Gameplay.Environment
             float gustNoise = Mathf.PerlinNoise(Time.time * _gustFrequency, 0.42f);
             // Maps noise below 0.25 to no gust and above 0.85 to a full gust, so gusts come in
             // bursts instead of a constant wobble.
-            float gustFactor = Mathf.SmoothStep(0.25f, 0.85f, gustNoise);
+            float gustFactor = Mathf.SmoothStep(0f, 1f, (gustNoise - 0.25f) / 0.6f);
             // With the defaults, speed ranges from 4.5 m/s up to 7.5 m/s.
             float currentWindSpeed = _baseWindSpeed + (_gustAddedSpeed * gustFactor);
 

@@ -62,9 +62,12 @@ namespace BeachChaos.Gameplay.Visitors
 
             if (targetModel == null)
             {
-                // Unity objects override equality but not ??, so a destroyed yet non-null
-                // reference can still be chosen here.
-                targetModel = _standardModel ?? _partyAnimalModel ?? _slobModel ?? _vipModel;
+                // Unity objects override equality but not ??, so each model is compared with null
+                // to skip a destroyed one.
+                targetModel = _standardModel != null ? _standardModel
+                    : _partyAnimalModel != null ? _partyAnimalModel
+                    : _slobModel != null ? _slobModel
+                    : _vipModel;
             }
 
             if (targetModel != null)

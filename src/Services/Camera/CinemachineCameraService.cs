@@ -72,9 +72,9 @@ namespace BeachChaos.Services.Camera
         {
             if (_cinemachineCamera != null)
             {
-                // Stops any running shake first so shakes do not stack, leaving the transform
-                // where the shake had moved it.
-                _cinemachineCamera.transform.DOKill(false);
+                // Completes any running shake first so shakes do not stack, returning the
+                // transform to where the shake started.
+                _cinemachineCamera.transform.DOKill(true);
                 _cinemachineCamera.transform.DOShakePosition(duration, intensity, 16, 90f, false, true, ShakeRandomnessMode.Full);
             }
         }

@@ -145,9 +145,8 @@ namespace BeachChaos.Services.UI
                 throw new InvalidOperationException($"Popup of type {typeof(T).Name} is not registered.");
             }
 
-            // Reopening the topmost popup is a no-op; a popup lower in the stack gets pushed
-            // again.
-            if (_popupStack.Count > 0 && _popupStack.Peek() == popup)
+            // Reopening a popup already on the stack is a no-op, so it is never pushed twice.
+            if (_popupStack.Contains(popup))
             {
                 return (T)popup;
             }

@@ -78,7 +78,10 @@ namespace BeachChaos.Gameplay.Player.Controllers
                     if (interactable != null)
                     {
                         // Вычисляем угол между лучом камеры и точкой попадания на объекте
-                        var directionToHit = (hit.point - ray.origin).normalized;
+                        // A collider the sphere overlaps at the start reports distance 0 and a zero
+                        // point, so its position stands in for the point.
+                        var hitPoint = hit.distance > 0f ? hit.point : hit.collider.transform.position;
+                        var directionToHit = (hitPoint - ray.origin).normalized;
                         float angle = Vector3.Angle(ray.direction, directionToHit);
 
                         if (angle < closestAngle)

@@ -74,6 +74,7 @@ namespace BeachChaos.Gameplay.UI.Rules
 
         private void OnDestroy()
         {
+            _disposables.Dispose();
             _uiService?.UnregisterPopup(this);
         }
 

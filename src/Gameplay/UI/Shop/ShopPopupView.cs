@@ -351,6 +351,7 @@ namespace BeachChaos.Gameplay.UI.Shop
         private void OnDestroy()
         {
             _disposables.Dispose();
+            _uiService?.UnregisterPopup(this);
         }
     }
 }
