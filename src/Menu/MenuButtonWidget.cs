@@ -64,9 +64,9 @@ namespace BeachChaos.Menu
 
         public void OnPointerEnter(PointerEventData eventData)
         {
+            _isHovered = true;
             // Killing running tweens first stops an earlier hover or press tween from fighting the
             // new target.
-            _isHovered = true;
             transform.DOKill();
             transform.DOScale(_originalScale * _hoverScale, _duration).SetEase(Ease.OutQuad);
         }
