@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using R3;
 using BeachChaos.Gameplay.Loot;
-using ValueTuple = System.ValueTuple<BeachChaos.Gameplay.Loot.LootItemData, int>;
 
 namespace BeachChaos.Gameplay.Inventory
 {
@@ -18,7 +17,7 @@ namespace BeachChaos.Gameplay.Inventory
         bool CanAddItem(LootItemData item, int amount = 1);
         bool TryAddItem(LootItemData item, int amount = 1);
         void UpgradeCapacity(int newMaxSlots);
-        List<ValueTuple> ClearAndGetAll();
+        List<(LootItemData, int)> ClearAndGetAll();
     }
 
     /// <summary>

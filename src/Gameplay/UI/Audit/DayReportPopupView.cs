@@ -3,7 +3,6 @@ using BeachChaos.Gameplay.DayNightCycle;
 using BeachChaos.Services.LevelState;
 using BeachChaos.Services.UI;
 using Cysharp.Threading.Tasks;
-using CombinedUniTask = Cysharp.Threading.Tasks.UniTask;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -71,7 +70,7 @@ namespace BeachChaos.Gameplay.UI.Audit
             _uiService?.UnregisterPopup<DayReportPopupView>(this);
         }
 
-        public override async CombinedUniTask ShowAsync(CancellationToken ct = default)
+        public override async UniTask ShowAsync(CancellationToken ct = default)
         {
             await base.ShowAsync(ct);
             PopulateReport();

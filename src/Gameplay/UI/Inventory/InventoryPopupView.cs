@@ -7,7 +7,6 @@ using BeachChaos.Services.Audio;
 using BeachChaos.Services.Input;
 using BeachChaos.Services.UI;
 using Cysharp.Threading.Tasks;
-using CombinedUniTask = Cysharp.Threading.Tasks.UniTask;
 using R3;
 using UnityEngine;
 using UnityEngine.UI;
@@ -109,7 +108,7 @@ namespace BeachChaos.Gameplay.UI.Inventory
             }
         }
 
-        public override async CombinedUniTask ShowAsync(CancellationToken ct = default)
+        public override async UniTask ShowAsync(CancellationToken ct = default)
         {
             gameObject.SetActive(true);
             if (_canvasGroup == null) _canvasGroup = GetComponent<CanvasGroup>();
@@ -125,7 +124,7 @@ namespace BeachChaos.Gameplay.UI.Inventory
             await base.ShowAsync(ct);
         }
 
-        public override async CombinedUniTask HideAsync(CancellationToken ct = default)
+        public override async UniTask HideAsync(CancellationToken ct = default)
         {
             // Subscriptions are dropped before hiding, so slot changes during the hide animation
             // no longer touch widgets.
