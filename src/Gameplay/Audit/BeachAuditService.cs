@@ -116,10 +116,10 @@ namespace BeachChaos.Gameplay.Audit
         {
             // Only penalties are deducted here, because income has already been credited as it
             // came in. Zero or a negative total deducts nothing.
-            int net = _todayPenalties.Value;
-            if (net > 0 && _walletService != null)
+            int penalties = _todayPenalties.Value;
+            if (penalties > 0 && _walletService != null)
             {
-                _walletService.DeductCoins(net);
+                _walletService.DeductCoins(penalties);
             }
         }
 

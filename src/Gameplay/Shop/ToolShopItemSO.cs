@@ -20,7 +20,7 @@ namespace BeachChaos.Gameplay.Shop
         /// Returns the index into _tiers of the next tier to buy. With no player or tool controller
         /// the tool counts as not owned, so the index is 0.
         /// </summary>
-        private int GetCurrentTierIndex(IPlayerFacade player)
+        private int GetNextTierIndex(IPlayerFacade player)
         {
             if (player == null || player.Tools == null)
                 return 0;
@@ -40,28 +40,28 @@ namespace BeachChaos.Gameplay.Shop
 
         public override bool IsMaxLevel(IPlayerFacade player)
         {
-            int currentTier = GetCurrentTierIndex(player);
+            int nextTierIndex = GetNextTierIndex(player);
             // Any index at or past the end of _tiers means nothing is left to buy, so an empty
             // list is always max level.
-            return currentTier >= _tiers.Count;
+            return nextTierIndex >= _tiers.Count;
         }
 
         public override int GetCurrentPrice(IPlayerFacade player)
         {
-            int currentTier = GetCurrentTierIndex(player);
-            if (currentTier >= _tiers.Count)
+            int nextTierIndex = GetNextTierIndex(player);
+            if (nextTierIndex >= _tiers.Count)
                 return 0;
 
-            return _tiers[currentTier].Price;
+            return _tiers[nextTierIndex].Price;
         }
 
         public override string GetDescription(IPlayerFacade player)
         {
-            int currentTier = GetCurrentTierIndex(player);
-            if (currentTier >= _tiers.Count)
+            int nextTierIndex = GetNextTierIndex(player);
+            if (nextTierIndex >= _tiers.Count)
                 return _tiers.Count > 0 ? _tiers[^1].Description + "\n(Максимальный уровень)" : "Максимум";
 
-            return _tiers[currentTier].Description;
+            return _tiers[nextTierIndex].Description;
         }
 
         public override string GetButtonText(IPlayerFacade player)

@@ -126,7 +126,7 @@ namespace BeachChaos.Gameplay.Tools
         {
             _isScanning = false;
             _isScanningReactive.Value = false;
-            Debug.Log($"[MetalDetector] Сканирование остановлено");
+            Debug.Log("[MetalDetector] Сканирование остановлено");
         }
 
         public void SecondaryDown()
@@ -277,8 +277,8 @@ namespace BeachChaos.Gameplay.Tools
             if (soundToPlay != null && _audioService != null)
             {
                 // The second argument passed is 0.35 in quiet mode and 1.0 otherwise.
-                float pitchVar = _currentMode == DetectorMode.Silent ? 0.35f : 1.0f;
-                _audioService.PlaySfx(soundToPlay, pitchVar);
+                float volumeMultiplier = _currentMode == DetectorMode.Silent ? 0.35f : 1.0f;
+                _audioService.PlaySfx(soundToPlay, volumeMultiplier);
             }
             else
             {

@@ -59,19 +59,19 @@ namespace BeachChaos.Gameplay.Player.Controllers
         {
             // Horizontal velocity is overwritten every step, so releasing input stops the player
             // at once.
-            var moveDir = _inputService.Move.CurrentValue;
+            var moveInput = _inputService.Move.CurrentValue;
 
             var transform = _view.transform;
             // Проецируем вектор передвижения на наклонную поверхность `_groundNormal` (для правильной ходьбы по склонам без отскоков вверх)
             Vector3 moveDirection = Vector3.ProjectOnPlane(
-                transform.forward * moveDir.y + transform.right * moveDir.x, 
+                transform.forward * moveInput.y + transform.right * moveInput.x, 
                 _groundChecker.GroundNormal
             ).normalized;
 
             // The tool multiplier scales both walk and sprint speed.
             float speed = (_inputService.IsSprinting.CurrentValue ? _config.SprintSpeed : _config.WalkSpeed) * _toolController.CurrentSpeedMultiplier;
             // Analog input scales speed. Half stick at walk speed 5 gives 2.5.
-            var targetVelocity = moveDirection * (speed * moveDir.magnitude);
+            var targetVelocity = moveDirection * (speed * moveInput.magnitude);
 
             if (_jumpRequested)
             {

@@ -143,11 +143,11 @@ namespace BeachChaos.Gameplay.UI.Inventory
             // same widgets.
             _openDisposables.Clear();
             
-            var p = _playerRegistry?.CurrentPlayer.CurrentValue;
-            if (p == null || p.Inventory == null) return;
+            var player = _playerRegistry?.CurrentPlayer.CurrentValue;
+            if (player == null || player.Inventory == null) return;
 
-            int maxSlots = p.Inventory.MaxSlots.CurrentValue;
-            var slots = p.Inventory.Slots;
+            int maxSlots = player.Inventory.MaxSlots.CurrentValue;
+            var slots = player.Inventory.Slots;
 
             // 1. Карманы (0-5 ячейки) всегда включены
             if (_pocketsRoot != null)

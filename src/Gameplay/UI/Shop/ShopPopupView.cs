@@ -44,7 +44,7 @@ namespace BeachChaos.Gameplay.UI.Shop
         [SerializeField] private Transform _shopCardsContainer;
         [SerializeField] private ShopItemCardWidget _cardPrefab;
         
-        [SerializeField] private List<BeachChaos.Gameplay.Shop.ShopItemSO> _availableShopItems = new();
+        [SerializeField] private List<ShopItemSO> _availableShopItems = new();
 
         [Header("Sounds")]
         [SerializeField] private SoundData _sellSound;
@@ -59,7 +59,7 @@ namespace BeachChaos.Gameplay.UI.Shop
         private IUIService _uiService;
         private IAudioService _audioService;
         private IInputService _inputService;
-        private BeachChaos.Gameplay.Shop.ITradeService _tradeService;
+        private ITradeService _tradeService;
 
         [Inject]
         public void Construct(
@@ -68,7 +68,7 @@ namespace BeachChaos.Gameplay.UI.Shop
             IUIService uiService,
             IAudioService audioService,
             IInputService inputService,
-            [InjectOptional] BeachChaos.Gameplay.Shop.ITradeService tradeService)
+            [InjectOptional] ITradeService tradeService)
         {
             _playerRegistry = playerRegistry;
             _walletService = walletService;
@@ -315,7 +315,7 @@ namespace BeachChaos.Gameplay.UI.Shop
                     // Killing running tweens first stops repeated clicks from stacking punches and
                     // leaving the button at a wrong scale.
                     _sellAllButton.transform.DOKill();
-                    _sellAllButton.transform.DOPunchScale(UnityEngine.Vector3.one * 0.1f, 0.2f, 10).SetLink(gameObject);
+                    _sellAllButton.transform.DOPunchScale(Vector3.one * 0.1f, 0.2f, 10).SetLink(gameObject);
                 }
             }
             
@@ -332,11 +332,11 @@ namespace BeachChaos.Gameplay.UI.Shop
         {
             var items = inventory.ClearAndGetAll();
             int totalCoins = 0;
-            foreach (var kvp in items)
+            foreach (var entry in items)
             {
-                if (kvp.Item1 != null)
+                if (entry.Item1 != null)
                 {
-                    totalCoins += kvp.Item1.SellPrice * kvp.Item2;
+                    totalCoins += entry.Item1.SellPrice * entry.Item2;
                 }
             }
             if (totalCoins > 0 && _walletService != null)
