@@ -37,10 +37,10 @@ namespace BeachChaos.Gameplay.Loot
         private bool _claimed;
 
         public Vector3 Position => transform.position;
-        // Superior 7.02: Sapper detector signal mapping —
+        // Sapper detector signal mapping —
         // The chest as high-value metal object maps to HighValue signal type (GDD §7.5).
         public MetalSignalType SignalType => MetalSignalType.HighValue;
-        // Superior 7.02: Required detector tier to locate final chest is Tier 4 (Pro/Sapper).
+        // Required detector tier to locate final chest is Tier 4 (Pro/Sapper).
         public int DepthTier => 4;
         public bool IsDetectable => IsVisible;
         public bool IsPromptAvailable => IsVisible;

@@ -5,7 +5,7 @@ namespace BeachChaos.Gameplay.Loot
 {
     /// <summary>
     /// Унифицированные данные предмета лута.
-    /// Источник: GDD §5.5 (Цены и стоимость), §7.2, §7.5; Superior Layer А.2, В.4, В.5.
+    /// Источник: GDD §5.5 (Цены и стоимость), §7.2, §7.5.
     /// Пример: Data_Junk_Coke, Data_Ring_Mysterious.
     /// </summary>
     [CreateAssetMenu(fileName = "Item_", menuName = "BeachChaos/Loot/ItemData")]

@@ -12,7 +12,7 @@ namespace BeachChaos.Gameplay.Player.Controllers
 {
     /// <summary>
     /// Контроллер свистка игрока.
-    /// Источник: GDD §7.4, §9.4; Audit Layer В.5.
+    /// Источник: GDD §7.4, §9.4.
     /// </summary>
     public class PlayerWhistleController : IDisposable
     {
