@@ -18,7 +18,7 @@ namespace BeachChaos.Gameplay.Digging
         /// Loot that sells for more than this always reads as a high-value signal, whatever signal
         /// was set.
         /// </summary>
-        private const int GoldThreshold = 30;
+        public const int GoldThreshold = 30;
 
         [Header("Digging Settings")]
         [SerializeField] private int _requiredTier = 1;

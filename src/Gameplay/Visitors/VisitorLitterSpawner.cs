@@ -200,7 +200,7 @@ namespace BeachChaos.Gameplay.Visitors
             Vector3 spawnPos = GetGroundPosition(visitorTransform.position + new Vector3(offset.x, 0f, offset.y), visitorTransform.position.y);
             
             // Items selling for more than 30 ring loud on the detector; 30 itself is soft.
-            MetalSignalType signalType = randomTrashData.SellPrice > 30 ? MetalSignalType.HighValue : MetalSignalType.LowValue;
+            MetalSignalType signalType = randomTrashData.SellPrice > DigSpot.GoldThreshold ? MetalSignalType.HighValue : MetalSignalType.LowValue;
             var mound = _digSpotService.SpawnMound(spawnPos, randomTrashData, signal: signalType);
             
             if (mound != null && dialogues != null)
@@ -227,7 +227,7 @@ namespace BeachChaos.Gameplay.Visitors
             Vector2 offset = UnityEngine.Random.insideUnitCircle.normalized * UnityEngine.Random.Range(0.8f, 1.8f);
             Vector3 spawnPos = GetGroundPosition(visitorTransform.position + new Vector3(offset.x, 0f, offset.y), visitorTransform.position.y) + Vector3.down * 0.15f;
             
-            MetalSignalType signalType = randomTrashData.SellPrice > 30 ? MetalSignalType.HighValue : MetalSignalType.LowValue;
+            MetalSignalType signalType = randomTrashData.SellPrice > DigSpot.GoldThreshold ? MetalSignalType.HighValue : MetalSignalType.LowValue;
             
             var spot = _digSpotService.SpawnHidden(spawnPos, randomTrashData, signal: signalType, depthTier: 1);
             
