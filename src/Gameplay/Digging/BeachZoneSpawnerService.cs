@@ -1,6 +1,7 @@
 using System;
 using BeachChaos.Gameplay.DayNightCycle;
 using BeachChaos.Gameplay.Detection;
+using BeachChaos.Gameplay.Loot;
 using R3;
 using UnityEngine;
 using UnityEngine.AI;
@@ -71,7 +72,7 @@ namespace BeachChaos.Gameplay.Digging
             SpawnAt(_config.PierCenter, _config.PierLoot, 3);
         }
 
-        private void SpawnAt(Vector3 center, Gameplay.Loot.LootItemData[] items, int tier)
+        private void SpawnAt(Vector3 center, LootItemData[] items, int tier)
         {
             if (items == null || items.Length == 0)
                 return;
@@ -97,7 +98,7 @@ namespace BeachChaos.Gameplay.Digging
             if (item == null)
                 return;
 
-            var signal = item.Category == Gameplay.Loot.LootCategory.Valuable
+            var signal = item.Category == LootCategory.Valuable
                 ? MetalSignalType.HighValue
                 : MetalSignalType.LowValue;
 

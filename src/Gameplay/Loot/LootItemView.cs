@@ -5,6 +5,7 @@ using BeachChaos.Gameplay.Interaction;
 using BeachChaos.Gameplay.Inventory;
 using BeachChaos.Gameplay.Player;
 using BeachChaos.Services.Audio;
+using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Zenject;
 
@@ -73,7 +74,7 @@ namespace BeachChaos.Gameplay.Loot
             get
             {
                 if (_data == null) return "[E] Подобрать";
-                Inventory.IInventoryService? inv = _playerRegistry?.CurrentPlayer.CurrentValue?.Inventory;
+                IInventoryService? inv = _playerRegistry?.CurrentPlayer.CurrentValue?.Inventory;
                 if (inv != null && !inv.CanAddItem(_data))
                 {
                     return $"[Карманы полны!] {_data.ItemName}";
@@ -241,7 +242,7 @@ namespace BeachChaos.Gameplay.Loot
         public void Interact()
         {
             if (_data == null || _isTaken) return;
-            Inventory.IInventoryService? inventory = _playerRegistry?.CurrentPlayer.CurrentValue?.Inventory;
+            IInventoryService? inventory = _playerRegistry?.CurrentPlayer.CurrentValue?.Inventory;
             if (inventory == null) return;
 
             // Only a successful add plays the sound and removes the item; a full inventory gives a
@@ -311,13 +312,13 @@ namespace BeachChaos.Gameplay.Loot
             }
         }
 
-        private async Cysharp.Threading.Tasks.UniTaskVoid SettleAfterPhysicsAsync()
+        private async UniTaskVoid SettleAfterPhysicsAsync()
         {
             try
             {
                 // Waits 1.5 s before checking so a fresh throw's velocity is not mistaken for
                 // rest.
-                await Cysharp.Threading.Tasks.UniTask.Delay(
+                await UniTask.Delay(
                     System.TimeSpan.FromSeconds(1.5),
                     cancellationToken: destroyCancellationToken);
 
@@ -334,8 +335,8 @@ namespace BeachChaos.Gameplay.Loot
                         return;
                     }
 
-                    await Cysharp.Threading.Tasks.UniTask.Yield(
-                        Cysharp.Threading.Tasks.PlayerLoopTiming.FixedUpdate,
+                    await UniTask.Yield(
+                        PlayerLoopTiming.FixedUpdate,
                         destroyCancellationToken);
                     // Counts down by physics steps; after 4 s of steps the item is frozen whatever
                     // its speed.
@@ -364,7 +365,7 @@ namespace BeachChaos.Gameplay.Loot
             {
                 // Thrown or dropped loot passes through the player and visitors instead of pushing
                 // them or snagging on them.
-                UnityEngine.Physics.IgnoreCollision(_collider, player.View.CapsuleCollider, true);
+                Physics.IgnoreCollision(_collider, player.View.CapsuleCollider, true);
             }
 
             // 2. Ignore active visitors colliders
@@ -374,7 +375,7 @@ namespace BeachChaos.Gameplay.Loot
                 {
                     if (visitor != null && visitor.Collider != null)
                     {
-                        UnityEngine.Physics.IgnoreCollision(_collider, visitor.Collider, true);
+                        Physics.IgnoreCollision(_collider, visitor.Collider, true);
                     }
                 }
             }

@@ -51,7 +51,7 @@ namespace BeachChaos.Gameplay.Loot
 
             // Фолбэк: создаем визуальный объект предмета, если префаб не назначен
             GameObject itemGO = new GameObject("PF_LootItem_Fallback");
-            int interactableLayer = UnityEngine.LayerMask.NameToLayer("Interactable");
+            int interactableLayer = LayerMask.NameToLayer("Interactable");
             if (interactableLayer != -1)
             {
                 itemGO.layer = interactableLayer;

@@ -1,6 +1,5 @@
 using System;
 using BeachChaos.Gameplay.DayNightCycle;
-using BeachChaos.Gameplay.Loot;
 using BeachChaos.Gameplay.Player;
 using BeachChaos.Gameplay.Player.Controllers;
 using R3;

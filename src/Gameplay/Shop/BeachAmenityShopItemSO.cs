@@ -1,3 +1,4 @@
+using BeachChaos.Gameplay.Inventory;
 using BeachChaos.Gameplay.Player;
 using UnityEngine;
 
@@ -34,7 +35,7 @@ namespace BeachChaos.Gameplay.Shop
             return !IsMaxLevel(player) ? "Купить" : "Куплено";
         }
 
-        public override bool CanBuy(IPlayerFacade player, BeachChaos.Gameplay.Inventory.IWalletService wallet)
+        public override bool CanBuy(IPlayerFacade player, IWalletService wallet)
         {
             // Without an amenities object the item cannot be bought, which keeps ApplyPurchase
             // from dereferencing null.

@@ -1,3 +1,5 @@
+using BeachChaos.Gameplay.Inventory;
+using BeachChaos.Gameplay.Player;
 using BeachChaos.Gameplay.Tools;
 using UnityEngine;
 
@@ -16,7 +18,7 @@ namespace BeachChaos.Gameplay.Shop
         [TextArea(2, 4)]
         private string _description;
 
-        public override bool IsMaxLevel(BeachChaos.Gameplay.Player.IPlayerFacade player)
+        public override bool IsMaxLevel(IPlayerFacade player)
         {
             var tool = player?.Tools?.GetTool(ToolType.MetalDetector) as MetalDetectorTool;
             // Without a detector the feature is never shown as owned.
@@ -29,24 +31,24 @@ namespace BeachChaos.Gameplay.Shop
             return tool.ValuableFilterUnlocked;
         }
 
-        public override int GetCurrentPrice(BeachChaos.Gameplay.Player.IPlayerFacade player)
+        public override int GetCurrentPrice(IPlayerFacade player)
         {
             return _price;
         }
 
-        public override string GetDescription(BeachChaos.Gameplay.Player.IPlayerFacade player)
+        public override string GetDescription(IPlayerFacade player)
         {
             return _description;
         }
 
-        public override string GetButtonText(BeachChaos.Gameplay.Player.IPlayerFacade player)
+        public override string GetButtonText(IPlayerFacade player)
         {
             if (IsMaxLevel(player)) return "Куплено";
             if (player?.Tools?.IsToolUnlocked(ToolType.MetalDetector) != true) return "Нужен детектор";
             return "Купить";
         }
 
-        public override bool CanBuy(BeachChaos.Gameplay.Player.IPlayerFacade player, BeachChaos.Gameplay.Inventory.IWalletService wallet)
+        public override bool CanBuy(IPlayerFacade player, IWalletService wallet)
         {
             // The base check would pass when no detector exists; this gate stops ApplyPurchase
             // from receiving a null tool.
@@ -54,7 +56,7 @@ namespace BeachChaos.Gameplay.Shop
             return base.CanBuy(player, wallet);
         }
 
-        protected override void ApplyPurchase(BeachChaos.Gameplay.Player.IPlayerFacade player)
+        protected override void ApplyPurchase(IPlayerFacade player)
         {
             var tool = player.Tools.GetTool(ToolType.MetalDetector) as MetalDetectorTool;
             if (_feature == DetectorFeatureType.SilentMode)

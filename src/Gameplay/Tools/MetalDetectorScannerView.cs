@@ -122,8 +122,7 @@ namespace BeachChaos.Gameplay.Tools
             if (_playerView == null || _currentFade <= 0.001f) return;
 
             // Проектор следует за игроком
-            Vector3 pPos = _playerView.transform.position;
-            transform.position = pPos;
+            transform.position = _playerView.transform.position;
         }
 
         private void AnimateFade(float targetFade)

@@ -1,3 +1,4 @@
+using BeachChaos.Gameplay.DayNightCycle;
 using BeachChaos.Gameplay.Interaction;
 using BeachChaos.Gameplay.Player;
 using BeachChaos.Gameplay.Player.Controllers;
@@ -27,7 +28,7 @@ namespace BeachChaos.Gameplay.Visitors
         private IPlayerRegistry _playerRegistry;
         private CheckpointController _controller;
         private ILevelStateMachine _levelStateMachine;
-        private BeachChaos.Gameplay.DayNightCycle.IDayNightCycle _dayNightCycle;
+        private IDayNightCycle _dayNightCycle;
 
         private readonly CompositeDisposable _disposables = new CompositeDisposable();
 
@@ -116,7 +117,7 @@ namespace BeachChaos.Gameplay.Visitors
             IPlayerRegistry playerRegistry,
             CheckpointController controller,
             [Inject(Optional = true)] ILevelStateMachine levelStateMachine,
-            [Inject(Optional = true)] BeachChaos.Gameplay.DayNightCycle.IDayNightCycle dayNightCycle)
+            [Inject(Optional = true)] IDayNightCycle dayNightCycle)
         {
             _inputService = inputService;
             _playerRegistry = playerRegistry;

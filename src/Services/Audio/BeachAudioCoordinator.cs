@@ -3,7 +3,6 @@ using UnityEngine;
 using R3;
 using Zenject;
 using BeachChaos.Gameplay.DayNightCycle;
-using BeachChaos.Services.Audio;
 
 namespace BeachChaos.Services.Audio
 {

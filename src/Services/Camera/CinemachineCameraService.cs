@@ -30,7 +30,7 @@ namespace BeachChaos.Services.Camera
                     // Configured multipliers of 0.05 or below fall back to 0.6 so look input is
                     // never stopped. For example, 0.02 becomes 0.6.
                     float multiplier = _config != null ? _config.ZoomSensitivityMultiplier : 0.6f;
-                    if (!(multiplier > 0.05f))
+                    if (multiplier <= 0.05f)
                     {
                         return 0.6f;
                     }

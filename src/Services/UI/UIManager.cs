@@ -59,7 +59,7 @@ namespace BeachChaos.Services.UI
                         }
                         else if (_popups.ContainsKey(typeof(Gameplay.UI.PausePopupView)))
                         {
-                            this.OpenPopupAsync<Gameplay.UI.PausePopupView>().Forget();
+                            OpenPopupAsync<Gameplay.UI.PausePopupView>().Forget();
                         }
                     })
                     .AddTo(_disposables);

@@ -140,7 +140,7 @@ namespace BeachChaos.Gameplay.UI.Audit
             return $"{ratingInt} / 5";
         }
 
-        private async Cysharp.Threading.Tasks.UniTaskVoid OnNextDayClickedAsync()
+        private async UniTaskVoid OnNextDayClickedAsync()
         {
             // Закрываем текущее модальное окно через UIService для сохранения консистентности стека
             if (_uiService != null)
